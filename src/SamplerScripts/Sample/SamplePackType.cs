@@ -1,0 +1,12 @@
+namespace SamplerScripts.Sample
+{
+    /// <summary>
+    /// Tiers of sample pack; Free packs sit beside Premium and Vip.
+    /// </summary>
+    public enum SamplePackType
+    {
+        Free,
+        Premium,
+        Vip,
+    }
+}

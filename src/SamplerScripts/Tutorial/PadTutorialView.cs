@@ -1,0 +1,11 @@
+namespace SamplerScripts.Tutorial
+{
+    
+    /// <summary>
+    /// Pad tutorial view that can hide its start-lesson button.
+    /// </summary>
+    public interface PadTutorialView
+    {
+        void HideStartLessonButton();
+    }
+}
