@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using Payment;
 using SamplerScripts.Devices;
 using SamplerScripts.Store;
 using UnityEngine;

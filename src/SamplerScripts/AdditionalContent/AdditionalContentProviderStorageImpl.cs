@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using SamplerScripts.PatchDataRepository;
 using UnityEngine;
 
 namespace SamplerScripts.AdditionalContent

@@ -6,7 +6,7 @@ using SamplerScripts.Ads;
 using SamplerScripts.Async;
 using SamplerScripts.Audio;
 using SamplerScripts.Common;
-using SamplerScripts.Config;
+using Config;
 using SamplerScripts.Devices;
 using SamplerScripts.Event;
 using SamplerScripts.IntroCarousel;

@@ -11,7 +11,7 @@ namespace SamplerScripts.Deck
     {
         public const int NumberSamplesPerDeck = 12;
 
-        private Deck _deck = Deck.One;
+        private Deck _deck = Deck.DeckA;
 
         private Status _status;
 
@@ -53,7 +53,7 @@ namespace SamplerScripts.Deck
         {
             // Positions 0–11 belong to deck One and 12 or higher to deck Two, so position 12 is in
             // deck Two.
-            return sample.Position >= NumberSamplesPerDeck ? Deck.Two : Deck.One;
+            return sample.Position >= NumberSamplesPerDeck ? Deck.DeckB : Deck.DeckA;
         }
     }
 }

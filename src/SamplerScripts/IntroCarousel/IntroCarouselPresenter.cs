@@ -3,7 +3,7 @@ using SamplerScripts.Common;
 using SamplerScripts.Store;
 using SamplerScripts.Event;
 using Config;
-using Config.ConfigStorageContainer;
+using static Config.ConfigStorageContainer;
 
 namespace SamplerScripts.IntroCarousel {
     /// <summary>

@@ -42,7 +42,7 @@ namespace SamplerScripts.Lesson {
             LessonMode lessonmode) {
             _hints.Clear();
 
-            if (lessonmode == LessonMode.Play) {
+            if (lessonmode == LessonMode.Manual) {
                 foreach (var s in lesson.GetActiveSample()) {
                     // Add throws if two active samples share an id.
                     _hints.Add(s.Id, new List<LessonHint>());

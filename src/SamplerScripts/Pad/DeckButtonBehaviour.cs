@@ -95,7 +95,7 @@ namespace SamplerScripts.Pad
         private void SyncUiForDeckStatus(Deck.Status currentStatus)
         {
             // Any status other than None counts as highlighted.
-            if (currentStatus == Deck.Status.None)
+            if (currentStatus == Deck.Status.Idle)
             {
                 _highlightedImage.enabled = false;
                 _animator.SetBool(HighlightHash, false);

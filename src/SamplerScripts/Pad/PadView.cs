@@ -196,7 +196,7 @@ namespace SamplerScripts.Pad
 
 			var deck = _deckManager.GetDeck();
 			// Deck One uses the default sprite, every other deck the alternative one.
-			var defaultSprite = deck == Deck.Deck.One
+			var defaultSprite = deck == Deck.Deck.DeckA
 				? _sampleManager.GetDefaultSprite(sample)
 				: _sampleManager.GetAlternativeDefaultSprite(sample);
 

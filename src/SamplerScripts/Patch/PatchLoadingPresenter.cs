@@ -1,7 +1,6 @@
 using SamplerScripts.AdditionalContent;
 using SamplerScripts.Async;
 using SamplerScripts.Common;
-using SamplerScripts.Common.Logging;
 using SamplerScripts.IntroCarousel;
 using SamplerScripts.Sample;
 using SamplerScripts.SampleRepository;

@@ -1,8 +1,6 @@
 using System;
 using SamplerScripts.AdditionalContent;
-using SamplerScripts.Common.Logging;
 using SamplerScripts.IntroCarousel;
-using SamplerScripts.IntroCarousel.Web;
 using UnityEngine;
 
 namespace SamplerScripts.PatchLoadingScene

@@ -1,5 +1,4 @@
 using System;
-using Payment;
 using SamplerScripts.Devices;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -32,7 +31,7 @@ namespace SamplerScripts.Store
         /// <summary>
         /// The callback is optional and defaults to null.
         /// </summary>
-        InAppData Buy(string productId, Action<Result> callback = null);
+        InAppData Buy(string productId, Action<Payment.Result> callback = null);
 
         /// <summary>
         /// The boolean passed to the callback reports whether the restore succeeded.

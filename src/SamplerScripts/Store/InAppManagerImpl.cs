@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using JetBrains.Annotations;
 using BRAROTIA.GameEvent;
 using SamplerScripts.Common;
-using SamplerScripts.Config;
+using Config;
 using SamplerScripts.Devices;
 using Store;
 using UnityEngine;

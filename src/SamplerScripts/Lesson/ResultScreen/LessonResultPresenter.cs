@@ -2,7 +2,7 @@ using System;
 using JetBrains.Annotations;
 using BRAROTIA.Labs;
 using SamplerScripts.Common;
-using SamplerScripts.Config.ConfigStorageContainer;
+using static Config.ConfigStorageContainer;
 using SamplerScripts.Event;
 using SamplerScripts.Sample;
 using SamplerScripts.Store;

@@ -1,4 +1,4 @@
-using SamplerScripts.Common.ScreenBehaviour;
+using static SamplerScripts.Common.ScreenBehaviour;
 
 namespace SamplerScripts.Rating.Dialog
 {

@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Text;
+using SamplerScripts.Pad;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>The console as touchscreen: a touch goes to the object at a path of names joined by '/'.</summary>
+    public static class Touchscreen
+    {
+        public static void Touch(string kind, string path)
+        {
+            if (kind == "release")
+            {
+                EventSystem.Release();
+                return;
+            }
+
+            GameObject target = Engine.Find(path);
+            if (target == null)
+            {
+                System.Console.WriteLine("No object at " + path);
+                return;
+            }
+
+            GameObject hit = kind == "tap" ? EventSystem.Tap(target) : EventSystem.Press(target);
+            if (hit == null) System.Console.WriteLine(path + " is not on screen");
+            else if (hit != target) System.Console.WriteLine("The touch reached " + Engine.PathOf(hit));
+        }
+
+        /// <summary>A finger slides a few frames across the middle of the screen.</summary>
+        public static void Swipe(bool left)
+        {
+            const int step = 40;
+            int direction = left ? -1 : 1;
+            float x = Screen.width / 2f;
+            var y = Screen.height / 2f;
+            Touch At(float position, TouchPhase phase) => new Touch {fingerId = 0, position = new Vector2(position, y), phase = phase};
+            Input.QueueTouches(
+                new[] {At(x, TouchPhase.Began)},
+                new[] {At(x + direction * step, TouchPhase.Moved)},
+                new[] {At(x + direction * 2 * step, TouchPhase.Moved)},
+                new[] {At(x + direction * 2 * step, TouchPhase.Ended)});
+        }
+    }
+
+    /// <summary>The console as display: the objects on screen, with their texts and buttons.</summary>
+    public static class Display
+    {
+        public static void Show()
+        {
+            foreach (GameObject root in Engine.Objects.Where(o => o.transform.parent == null).ToList())
+            {
+                Print(root);
+            }
+        }
+
+        private static void Print(GameObject go)
+        {
+            if (!go.activeInHierarchy) return;
+            if (go.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled) return;
+            string details = Describe(go);
+            if (details.Length > 0 && EventSystem.IsShown(go)) System.Console.WriteLine(Engine.PathOf(go) + details);
+            foreach (Transform child in go.transform) Print(child.gameObject);
+        }
+
+        private static string Describe(GameObject go)
+        {
+            var details = new StringBuilder();
+            if (go.GetComponent<Text>() is Text text && text.isActiveAndEnabled && text.text.Length > 0) details.Append(" \"" + text.text + "\"");
+            if (go.GetComponent<Button>() is Button button && button.isActiveAndEnabled)
+            {
+                details.Append(button.interactable ? " [button]" : " [button, inactive]");
+            }
+
+            if (go.GetComponent<PadView>() is PadView pad)
+            {
+                details.Append(pad.enabled ? " [pad " : " [pad, disabled: ").Append(pad.GetModel()?.Id ?? "empty").Append("]");
+            }
+
+            return details.ToString();
+        }
+    }
+}
