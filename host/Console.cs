@@ -62,6 +62,7 @@ namespace Host
         {
             if (!go.activeInHierarchy) return;
             if (go.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled) return;
+            if (go.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha <= 0) return;
             string details = Describe(go);
             if (details.Length > 0 && EventSystem.IsShown(go)) System.Console.WriteLine(Engine.PathOf(go) + details);
             foreach (Transform child in go.transform) Print(child.gameObject);
@@ -70,10 +71,12 @@ namespace Host
         private static string Describe(GameObject go)
         {
             var details = new StringBuilder();
-            if (go.GetComponent<Text>() is Text text && text.isActiveAndEnabled && text.text.Length > 0) details.Append(" \"" + text.text + "\"");
+            bool label = go.transform.parent != null && go.transform.parent.gameObject.GetComponent<Button>() != null;
+            if (!label && go.GetComponent<Text>() is Text text && text.isActiveAndEnabled && text.text.Length > 0) details.Append(" \"" + text.text + "\"");
             if (go.GetComponent<Button>() is Button button && button.isActiveAndEnabled)
             {
-                details.Append(button.interactable ? " [button]" : " [button, inactive]");
+                Text caption = go.GetComponentsInChildren<Text>().FirstOrDefault(t => t.transform.parent == go.transform && t.isActiveAndEnabled);
+                details.Append(" [button").Append(button.interactable ? "" : ", inactive").Append(caption != null && caption.text.Length > 0 ? " \"" + caption.text + "\"]" : "]");
             }
 
             if (go.GetComponent<PadView>() is PadView pad)

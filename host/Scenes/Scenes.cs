@@ -8,6 +8,7 @@ namespace Host.Scenes
         public static void Register()
         {
             Engine.RegisterScene(PatchLoadingScene.Name, PatchLoadingScene.Build);
+            Engine.RegisterScene(PadScene.Name, PadScene.Build);
         }
     }
 }

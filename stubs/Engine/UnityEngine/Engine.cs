@@ -42,6 +42,12 @@ namespace UnityEngine
 
         internal static bool BuildingAsset => s_BuildingAsset > 0;
 
+        static Engine()
+        {
+            // Unity's runtime has the legacy code pages (zip archives name their entries in IBM437).
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        }
+
         public static IEnumerable<GameObject> Objects => s_Objects.Where(o => !o.m_Destroyed && !o.m_IsAsset);
 
         /// <summary>Destroys every object and forgets the registered scenes; the clock starts again at zero.</summary>
@@ -132,6 +138,8 @@ namespace UnityEngine
         {
             Time.Advance(deltaTime);
             FrameCount++;
+            List<Action> scheduled = s_Scheduled.ToList();
+            s_Scheduled.Clear();
             if (s_SceneToLoad != null)
             {
                 string scene = s_SceneToLoad;
@@ -140,9 +148,8 @@ namespace UnityEngine
                 s_SceneOperation.isDone = true;
             }
 
-            foreach (Action action in s_Scheduled.ToList())
+            foreach (Action action in scheduled)
             {
-                s_Scheduled.Remove(action);
                 try
                 {
                     action();
@@ -189,23 +196,39 @@ namespace UnityEngine
             } while (Time.time < end);
         }
 
-        /// <summary>Finds a live GameObject by the names of its path from a root, joined by '/'.</summary>
+        /// <summary>
+        /// Finds a live GameObject by the names of its path from a root, joined by '/'; among
+        /// objects of the same name, "Name[i]" is the i-th (from 0).
+        /// </summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Split(new[] {'/'}, 2);
-            foreach (GameObject root in Objects.Where(o => o.transform.m_Parent == null && o.name == parts[0]))
+            IEnumerable<Transform> candidates = Objects.Where(o => o.transform.m_Parent == null).Select(o => o.transform);
+            Transform found = null;
+            foreach (string part in path.Split('/'))
             {
-                if (parts.Length == 1) return root;
-                Transform found = root.transform.Find(parts[1]);
-                if (found != null) return found.gameObject;
+                string name = part;
+                int index = 0;
+                int bracket = part.LastIndexOf('[');
+                if (bracket > 0 && part.EndsWith("]") && int.TryParse(part.Substring(bracket + 1, part.Length - bracket - 2), out index))
+                {
+                    name = part.Substring(0, bracket);
+                }
+
+                found = candidates.Where(t => t.gameObject.name == name).Skip(index).FirstOrDefault();
+                if (found == null) return null;
+                candidates = found.m_Children;
             }
 
-            return null;
+            return found?.gameObject;
         }
 
         public static string PathOf(GameObject go)
         {
-            return go.transform.m_Parent == null ? go.name : PathOf(go.transform.m_Parent.gameObject) + "/" + go.name;
+            Transform parent = go.transform.m_Parent;
+            List<Transform> siblings = parent == null ? Objects.Where(o => o.transform.m_Parent == null).Select(o => o.transform).ToList() : parent.m_Children;
+            List<Transform> namesakes = siblings.Where(t => t.gameObject.name == go.name).ToList();
+            string name = namesakes.Count > 1 ? go.name + "[" + namesakes.IndexOf(go.transform) + "]" : go.name;
+            return parent == null ? name : PathOf(parent.gameObject) + "/" + name;
         }
 
         /// <summary>Runs an action at the start of the next frame, as a stand-in service answers later.</summary>
