@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Microsoft.AspNetCore.Builder;
+using SamplerStubs.Server;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +26,25 @@ namespace Tests
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("SAMPLER_DATA", DataPath);
             Environment.SetEnvironmentVariable("SAMPLER_SERVER", null);
+        }
+
+        private static WebApplication s_Server;
+
+        /// <summary>The server stand-in, started once for the test process; its recorded events are cleared.</summary>
+        public static WebApplication Server
+        {
+            get
+            {
+                s_Server = s_Server ?? SamplerServer.Start("http://127.0.0.1:0");
+                SamplerServer.ClearEventBatches(s_Server);
+                return s_Server;
+            }
+        }
+
+        /// <summary>A first launch with the network and the server stand-in.</summary>
+        public static void StartOnline()
+        {
+            Start(SamplerServer.Address(Server));
         }
 
         /// <summary>A first launch: no data yet.</summary>

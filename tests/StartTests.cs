@@ -2,6 +2,8 @@ using System.IO;
 using System.Linq;
 using BRAROTIA.GameEvent;
 using SamplerScripts.ApplicationPackage;
+using SamplerScripts.PadScene;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -22,6 +24,28 @@ namespace Tests
             // Offline, a sent event waits in the event storage for the network.
             GameEventSender.Instance().SendEvent(EventType.InappPurchased, "queued-value");
             Assert.Contains(new GameEventStorage().GetSavedEvents(), e => e.value == "queued-value");
+        }
+
+        [Fact]
+        public void BootsBothScenesAndTheDownloadedPackReachesTheCatalogue()
+        {
+            App.StartOnline();
+            App.Run(3);
+
+            Assert.Equal(Host.Scenes.PadScene.Name, Engine.ActiveScene);
+            Assert.Contains(PadSceneGraph.GetSampleManager().GetAllSamplePacks(), p => p.Id == "TidePool");
+            Assert.True(Directory.Exists(Path.Combine(App.DataPath, "SamplePack", "TidePool")));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void WithoutTheServerThePadSceneStillOpensWithTheFirstPack()
+        {
+            App.Start();
+            App.Run(3);
+
+            Assert.Equal("Dafting", PadSceneGraph.GetSampleManager().GetCurrentSamplePackId());
+            Assert.DoesNotContain(PadSceneGraph.GetSampleManager().GetAllSamplePacks(), p => p.Id == "TidePool");
         }
     }
 }
