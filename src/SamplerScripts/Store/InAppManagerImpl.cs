@@ -236,6 +236,8 @@ namespace SamplerScripts.Store
 
 		private PurchaseProcessingResult ProcessUserInitiatedPurchaseAndroid(Payment payment)
 		{
+			_userProcessingPayments.Remove(payment);
+
 			var verificator = GetBRAROTIAGooglePlaySubscriptionVerificator(_monoBehaviour);
 			var googlePlaySubInfos = new GooglePlaySubInfos(payment.ProductId, payment.TransactionId);
 			verificator.VerifySubscription(new List<GooglePlaySubInfos> {googlePlaySubInfos}, verifResult =>
