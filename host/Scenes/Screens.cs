@@ -151,11 +151,13 @@ namespace Host.Scenes
         private static StoreScreen BuildStore()
         {
             var store = Screen<StoreScreen>("StoreScreen", 30);
-            Button weekly = Button(store.transform, "BuyWeeklyButton", store, nameof(StoreScreen.OnBuyWeeklyButtonClicked), "WEEKLY");
-            Button annual = Button(store.transform, "BuyAnnualButton", store, nameof(StoreScreen.OnBuyAnnualButtonClicked), "ANNUAL");
+            Button(store.transform, "BuyWeeklyButton", store, nameof(StoreScreen.OnBuyWeeklyButtonClicked), "WEEKLY");
+            store.Set("_weekPriceText", Text(store.transform, "WeeklyPrice"));
+            Button(store.transform, "BuyAnnualButton", store, nameof(StoreScreen.OnBuyAnnualButtonClicked), "ANNUAL");
+            store.Set("_annualPriceText", Text(store.transform, "AnnualPrice"));
             Button(store.transform, "RestoreButton", store, nameof(StoreScreen.OnRestoreButtonClicked), "RESTORE");
             Button(store.transform, "CloseButton", store, nameof(StoreScreen.OnCloseButtonClicked), "CLOSE");
-            return store.Set("_weekPriceText", Text(weekly.transform, "Price")).Set("_annualPriceText", Text(annual.transform, "Price"));
+            return store;
         }
 
         private static InHouseAdsScreen BuildInHouseAds()
