@@ -18,8 +18,8 @@ namespace SamplerScripts.Lesson
 
         private void Start()
         {
-            // The same enumerator is stopped and restarted, so a restart resumes it rather than
-            // making a new one; calling before Start passes null.
+            // Gives a stop before the first start an enumerator to pass; each start makes a fresh
+            // one, since a resumed enumerator would keep the start time of its last tick.
             _tickJob = TickJob();
         }
 
@@ -28,6 +28,7 @@ namespace SamplerScripts.Lesson
             StopCoroutine(_tickJob);
             _currentLessonTime = 0;
             TriggerCurrentLessonTimeChangedEvent();
+            _tickJob = TickJob();
             StartCoroutine(_tickJob);
         }
 
