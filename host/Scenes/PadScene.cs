@@ -116,6 +116,11 @@ namespace Host.Scenes
                 .Set("_highlightedImage", Image(deck.transform, "Highlight"))
                 .Set("_animator", deckAnimator);
 
+            // Drawn over the pads and the deck, under the toolbar, it takes their touches while a
+            // lesson plays by itself.
+            GameObject clickInterceptor = Background(canvas.transform, "ClickInterceptor").gameObject;
+            clickInterceptor.SetActive(false);
+
             // The toolbar: freestyle (try a lesson) or learning (progress, auto mode, stop, retry).
             var toolbar = Add<AdaptiveToolbar>("Toolbar", canvas.transform);
             var freestyle = Add<FreestyleButtonHandler>("Freestyle", toolbar.transform);
@@ -147,10 +152,6 @@ namespace Host.Scenes
             var tutorial = Add<PadTutorialScreen>("PadTutorial", canvas.transform);
             tutorial.Set("_startLessonButton", Text(tutorial.transform, "StartLessonHint", "Tap PLAY DEMO to hear the lesson").gameObject);
             GameObject discoverManualLesson = Text(canvas.transform, "DiscoverManualLesson", "Tap the lit pads in time").gameObject;
-
-            // Drawn over the pads, it takes their touches while a lesson plays by itself.
-            GameObject clickInterceptor = Background(canvas.transform, "ClickInterceptor").gameObject;
-            clickInterceptor.SetActive(false);
 
             padScreen.Set("_canvas", canvas).Set("_premiumButton", premium);
             padScreen.InternalPadGridView = grid;
