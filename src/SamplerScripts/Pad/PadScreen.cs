@@ -240,6 +240,7 @@ namespace SamplerScripts.Pad
                 InternalAdaptiveToolbar.ShowLearningView();
             }
 
+            InternalPadTutorialScreen.gameObject.SetActive(DisplayDiscoverStartAudioLesson());
             InternalDiscoverManualLesson.gameObject.SetActive(DisplayManualLessonStep());
         }
 
