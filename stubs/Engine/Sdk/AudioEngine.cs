@@ -9,7 +9,8 @@
 // by its byte rate; a file that is not RIFF lasts 1 second. Starting a sample prints
 // "Audio: play <id> (<file>)" and raises SampleStarted at once; SampleStopped follows at the first
 // frame at which the engine's clock (Time.time) has passed the sample's length, or at once on
-// Stop; a restart raises SampleStopped then SampleStarted. Player 0 plays the pack music the same
+// Stop, which prints "Audio: stop <id>" when the sample was playing; a restart raises
+// SampleStopped then SampleStarted. Player 0 plays the pack music the same
 // way (prints, ends after its length); Pause keeps the position for the next Play, Stop rewinds.
 // SetAudioRendering(false) mutes (printed once, sounds still run and raise their events) and true
 // unmutes; Destroy stops everything without events and unloads.
@@ -409,7 +410,9 @@ namespace BRAROTIA.Audio.Internal.Android.Mgae
 
         public void Stop(string sampleId)
         {
-            if (sampleId != null && RemovePlaying(sampleId)) SampleStopped?.Invoke(sampleId);
+            if (sampleId == null || !RemovePlaying(sampleId)) return;
+            Debug.Log("Audio: stop " + sampleId);
+            SampleStopped?.Invoke(sampleId);
         }
 
         /// <summary>Raises SampleStopped for the samples that have ended; tells whether any still plays.</summary>
