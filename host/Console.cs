@@ -81,7 +81,8 @@ namespace Host
 
             if (go.GetComponent<PadView>() is PadView pad)
             {
-                details.Append(pad.enabled ? " [pad " : " [pad, disabled: ").Append(pad.GetModel()?.Id ?? "empty").Append("]");
+                bool lit = go.transform.Find("Active")?.GetComponent<Image>()?.alpha > 0;
+                details.Append(pad.enabled ? " [pad " : " [pad, disabled: ").Append(pad.GetModel()?.Id ?? "empty").Append(lit ? ", lit]" : "]");
             }
 
             return details.ToString();

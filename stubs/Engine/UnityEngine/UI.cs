@@ -1,8 +1,9 @@
 // Stand-in for Unity UI (UnityEngine.UI, .EventSystems, .Events): graphics, texts, buttons and
-// layout components keep their state; UnityEvent calls the listeners a scene binds (persistent:
-// a target and a method name, as the inspector stores them) and those the code adds; the
-// EventSystem delivers the pointer events of the host's console or a test to the touched object,
-// unless a full-screen graphic drawn above it takes the touch, as Unity's raycast would.
+// layout components keep their state (a graphic's CrossFadeAlpha runs over its duration);
+// UnityEvent calls the listeners a scene binds (persistent: a target and a method name, as the
+// inspector stores them) and those the code adds; the EventSystem delivers the pointer events of
+// the host's console or a test to the touched object, unless a full-screen graphic drawn above it
+// takes the touch, as Unity's raycast would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -296,14 +297,29 @@ namespace UnityEngine.UI
             set => m_RaycastTarget = value;
         }
 
-        /// <summary>The alpha the last CrossFadeAlpha faded to.</summary>
-        public float alpha { get; private set; } = 1f;
+        private float m_FadeFrom = 1f;
+        private float m_FadeTo = 1f;
+        private float m_FadeStart;
+        private float m_FadeDuration;
+
+        /// <summary>The alpha at this frame: the last CrossFadeAlpha goes in a line from the alpha it started at to its target over its duration.</summary>
+        public float alpha
+        {
+            get
+            {
+                float done = m_FadeDuration <= 0 ? 1f : Math.Clamp((Time.time - m_FadeStart) / m_FadeDuration, 0f, 1f);
+                return m_FadeFrom + (m_FadeTo - m_FadeFrom) * done;
+            }
+        }
 
         public RectTransform rectTransform => (RectTransform) transform;
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
-            this.alpha = alpha;
+            m_FadeFrom = this.alpha;
+            m_FadeTo = alpha;
+            m_FadeStart = Time.time;
+            m_FadeDuration = duration;
         }
     }
 
