@@ -105,9 +105,9 @@ namespace SamplerScripts.InHouseAds {
                     case PlacementLoadingState.NotLoaded:
                     case PlacementLoadingState.Failure:
                     case PlacementLoadingState.Expired:
-                        // A failed preload hides the screen; a failed load-and-show does not, so
-                        // the loader stays until some other callback fires.
-                        if (!launchOnceLoaded) {
+                        // A failed load-and-show hides the screen rather than leaving the loader
+                        // up; a failed preload leaves the screen as it is.
+                        if (launchOnceLoaded) {
                             _presenter.OnAdsFailed();
                         }
                         break;
