@@ -1,6 +1,7 @@
 // Stand-in for the app's MoPub ad wrapper (BRAROTIA.Ads.BRAROTIAMoPubWrapper) and the ad network
 // behind it: every placement has an ad at once. LoadContent reports Loading at once and Loaded at
-// the next frame (Engine.Schedule), as a network answers later. DisplayContent of a loaded
+// the next frame (Engine.Schedule), as a network answers later, or Failure when the device has no
+// network by then (Engine.NetworkReachable false). DisplayContent of a loaded
 // placement prints "Ads: show <type> <placement>" at once and, at the next frame, reports
 // ShowHideSucceeded and then how the ad closed: Rewarded for a rewarded video (its reward is
 // granted when shown), None for an interstitial; a banner stays up and reports no closing. A
@@ -34,6 +35,13 @@ namespace BRAROTIA.Ads
             loadingResult?.Invoke(PlacementLoadingState.Loading);
             Engine.Schedule(() =>
             {
+                if (!Engine.NetworkReachable)
+                {
+                    Debug.Log("Ads: no network, " + type + " " + placementId + " not loaded");
+                    loadingResult?.Invoke(PlacementLoadingState.Failure);
+                    return;
+                }
+
                 m_Loaded.Add((type, placementId));
                 loadingResult?.Invoke(PlacementLoadingState.Loaded);
                 if (displayWhenReady) DisplayContent(type, placementId, null, null);
