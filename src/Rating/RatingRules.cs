@@ -50,9 +50,8 @@ namespace Rating
                 return false;
             }
 
-            // The comparison is strictly greater. With a limit of 3, prompts stop only once the
-            // stored count reaches 4.
-            if (statistics.GetNumRatingRequestDisplayForCurrentAppVersion() > MaxRatingRequestDisplayPerVersion)
+            // With a limit of 3, prompts stop once the stored count reaches 3.
+            if (statistics.GetNumRatingRequestDisplayForCurrentAppVersion() >= MaxRatingRequestDisplayPerVersion)
             {
                 return false;
             }
