@@ -9,7 +9,8 @@ namespace Host
 {
     /// <summary>
     /// Starts the app as Unity would (the first scene, then frames in real time) and reads one
-    /// console command a line: the console is the touchscreen and the display.
+    /// console command a line: the console is the touchscreen and the display. With --demo it
+    /// opens the library demos' scene instead.
     /// </summary>
     public static class Program
     {
@@ -19,7 +20,7 @@ namespace Host
         {
             Engine.Reset(false);
             Scenes.Scenes.Register();
-            Engine.LoadScene(Scenes.PatchLoadingScene.Name);
+            Engine.LoadScene(Array.IndexOf(args, "--demo") >= 0 ? Scenes.DemoScene.Name : Scenes.PatchLoadingScene.Name);
 
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>

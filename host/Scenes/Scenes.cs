@@ -9,6 +9,7 @@ namespace Host.Scenes
         {
             Engine.RegisterScene(PatchLoadingScene.Name, PatchLoadingScene.Build);
             Engine.RegisterScene(PadScene.Name, PadScene.Build);
+            Engine.RegisterScene(DemoScene.Name, DemoScene.Build);
         }
     }
 }
