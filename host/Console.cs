@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using SamplerScripts.Pad;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,8 +13,16 @@ namespace Host
     /// <summary>The console as touchscreen: a touch goes to the object at a path of names joined by '/'.</summary>
     public static class Touchscreen
     {
+        /// <summary>A path may end with " X": the pointer's x (e.g. over a link of a text), else it stays where it was.</summary>
         public static void Touch(string kind, string path)
         {
+            int space = path.LastIndexOf(' ');
+            if (space > 0 && float.TryParse(path.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float x))
+            {
+                Input.mousePosition = new Vector3(x, 0, 0);
+                path = path.Substring(0, space);
+            }
+
             if (kind == "release")
             {
                 EventSystem.Release();
@@ -73,6 +83,7 @@ namespace Host
             var details = new StringBuilder();
             bool label = go.transform.parent != null && go.transform.parent.gameObject.GetComponent<Button>() != null;
             if (!label && go.GetComponent<Text>() is Text text && text.isActiveAndEnabled && text.text.Length > 0) details.Append(" \"" + text.text + "\"");
+            if (go.GetComponent<TMP_Text>() is TMP_Text rich && rich.isActiveAndEnabled && rich.text.Length > 0) details.Append(" \"" + rich.text + "\"");
             if (go.GetComponent<Button>() is Button button && button.isActiveAndEnabled)
             {
                 Text caption = go.GetComponentsInChildren<Text>().FirstOrDefault(t => t.transform.parent == go.transform && t.isActiveAndEnabled);

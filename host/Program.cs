@@ -82,7 +82,7 @@ namespace Host
                     MNPopup.Choose(int.Parse(argument));
                     return 0;
                 default:
-                    System.Console.WriteLine("Commands: tap|press|release PATH, back, swipe left|right, popup N, wait SECONDS, show, quit");
+                    System.Console.WriteLine("Commands: tap|press|release PATH [X], back, swipe left|right, popup N, wait SECONDS, show, quit");
                     return 0;
             }
         }
