@@ -69,8 +69,6 @@ namespace UnityEngine
             m_States.Add(new State {Name = stateName, Length = length, EndEvents = new List<string>(endEvents)});
         }
 
-        public string CurrentState => m_Current?.Name;
-
         public static int StringToHash(string name)
         {
             unchecked

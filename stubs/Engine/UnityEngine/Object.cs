@@ -102,11 +102,6 @@ namespace UnityEngine
             AddComponentInternal(typeof(RectTransform));
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components) AddComponent(type);
-        }
-
         public Transform transform => (Transform) m_Components[0];
 
         public GameObject gameObject => this;
@@ -395,11 +390,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             Engine.StopCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
         }
     }
 

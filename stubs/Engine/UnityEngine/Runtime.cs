@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static int frameCount => Engine.FrameCount;
 
         public static float realtimeSinceStartup => Engine.SimulatedTime ? s_Simulated : (float) s_Clock.Elapsed.TotalSeconds;
 
@@ -84,8 +83,6 @@ namespace UnityEngine
         {
             foreach (Touch[] frame in frames) s_QueuedTouches.Enqueue(frame);
         }
-
-        public static bool HasQueuedInput => s_QueuedKeys.Count > 0 || s_QueuedTouches.Count > 0;
 
         internal static void BeginFrame()
         {
