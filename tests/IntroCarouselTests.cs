@@ -163,6 +163,36 @@ namespace Tests
             Assert.Empty(Engine.Errors);
         }
 
+        [Fact]
+        public void BuyingOfflineShowsTheNoInternetAndErrorPopupsAndKeepsTheCarousel()
+        {
+            App.StartOnline();
+            App.Run(3);
+            Tap("NextButton");
+            Tap("NextButton");
+            Tap("NextButton");
+            Engine.NetworkReachable = false;
+            TextWriter console = System.Console.Out;
+            var output = new StringWriter();
+            System.Console.SetOut(output);
+            try
+            {
+                Tap("PurchaseButton");
+                Tap("ContinueButton");
+                Tap("FreeTrialPopUp/PositiveButton");
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+
+            string[] popups = output.ToString().Split('\n').Where(l => l.StartsWith("Popup: ")).ToArray();
+            Assert.Equal(2, popups.Count(l => l.StartsWith("Popup: No internet connection")));
+            Assert.Equal(2, popups.Count(l => l.StartsWith("Popup: Error - Could not complete transaction.")));
+            Assert.NotNull(Engine.Find(Carousel));
+            Assert.Empty(Engine.Errors);
+        }
+
         public static IEnumerable<object[]> Exits()
         {
             yield return new object[] {"FreeTrialPopupNegative", "subscription_slide_app_launch_dismiss", "FREE_TRIAL_POPUP_NEGATIVE"};

@@ -262,6 +262,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AManualStepPlayedBeforeTheDemoKeepsItsHintHiddenAfterIt()
+        {
+            Launch();
+            PlaySteps(DaftingLesson(0), 0, 1, StartFromList(0));
+            App.Tap(Learning + "/AutoModeButton");
+            App.Run(9);
+
+            Assert.Equal(LessonMode.Manual, Manager.GetCurrentMode());
+            Assert.False(App.Find("PadScreen/DiscoverManualLesson").activeSelf);
+        }
+
+        [Fact]
         public void TutorialOverlayLeavesWithTheLesson()
         {
             Launch();

@@ -82,9 +82,9 @@ namespace SamplerScripts.FeatureDiscovery
             _storage.WriteFeaturesDiscovered(_featuresDiscovered);
             SendDiscoveryStateChangeEvent(feature, DiscoveryState.Discovered);
 
-            // Discovering StartAutoLesson unlocks the ManualLessonStep hint at runtime, the same
-            // rule the constructor applies on load.
-            if (feature == Feature.StartAutoLesson)
+            // Discovering StartAutoLesson unlocks a ManualLessonStep hint not yet discovered at
+            // runtime, the same rule the constructor applies on load.
+            if (feature == Feature.StartAutoLesson && !_featuresDiscovered.Contains(Feature.ManualLessonStep))
             {
                 _discoveryStates[Feature.ManualLessonStep] = DiscoveryState.ToDiscover;
                 SendDiscoveryStateChangeEvent(Feature.ManualLessonStep, DiscoveryState.ToDiscover);

@@ -70,8 +70,10 @@ namespace SamplerScripts.IntroCarousel {
                 }
             });
 
-            // data is dereferenced without a check here.
-            _eventManager.SendBuyClicked(SendBuyClickedEnum.OnBoarding,  data.ProductId, data.CurrencyCode, data.Price);
+            // Buy may return null, in which case no buy-clicked event is sent.
+            if (data != null) {
+                _eventManager.SendBuyClicked(SendBuyClickedEnum.OnBoarding,  data.ProductId, data.CurrencyCode, data.Price);
+            }
         }
 
         public void OnButtonContinueWithLimitedVersionClicked() {
@@ -102,8 +104,11 @@ namespace SamplerScripts.IntroCarousel {
                 }
             });
 
-            // Sent right after Buy returns, before the purchase callback has necessarily run.
-            _eventManager.SendBuyClicked(SendBuyClickedEnum.FreeTrialPopupPositive, data.ProductId, data.CurrencyCode, data.Price);
+            // Sent right after Buy returns, before the purchase callback has necessarily run; not
+            // sent when Buy returns null.
+            if (data != null) {
+                _eventManager.SendBuyClicked(SendBuyClickedEnum.FreeTrialPopupPositive, data.ProductId, data.CurrencyCode, data.Price);
+            }
         }
 
         public void OnButtonExitBeforePurchasePageClicked() {
