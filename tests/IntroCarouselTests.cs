@@ -88,6 +88,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AVariationThisPlatformDoesNotKnowIsStoredAsLocalControlAndTheAppGoesOn()
+        {
+            string data = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(data, "settings.json"), "{\"AbTests\":{\"carousel_0001\":{\"android\":[\"carousel_image\"]}}}");
+            using (WebApplication server = SamplerServer.Start("http://127.0.0.1:0", data))
+            {
+                App.Start(SamplerServer.Address(server));
+                App.Run(5);
+            }
+
+            Directory.Delete(data, true);
+            VariationStorageContainer stored = StoredVariation();
+            Assert.Equal("control", stored.SelectedVariation);
+            Assert.True(stored.IsLocal);
+            Assert.Equal(Host.Scenes.PadScene.Name, Engine.ActiveScene);
+        }
+
+        [Fact]
         public void WithoutNetworkControlIsStoredAsLocalAndNotAttached()
         {
             App.Start();
@@ -117,6 +135,20 @@ namespace Tests
             int sprite = other == "control" ? 1 : other == "carousel_image_001" ? 2 : 3;
             Assert.Equal("Slide1-image-" + sprite, App.Find<Image>(Carousel + "/Carousel/Content/Slide1").sprite.name);
             Assert.False(App.Find<UnityEngine.Video.VideoPlayer>(Carousel + "/Carousel/Content/Slide1").enabled);
+        }
+
+        [Fact]
+        public void ASwipeCountsTheTravelSinceTouchDownNotEachStep()
+        {
+            App.Start();
+            App.Run(3);
+            float x = Screen.width / 2f;
+            Touch At(float position, TouchPhase phase) => new Touch {fingerId = 0, position = new Vector2(position, 100), phase = phase};
+
+            Input.QueueTouches(new[] {At(x, TouchPhase.Began)}, new[] {At(x - 10, TouchPhase.Moved)}, new[] {At(x - 20, TouchPhase.Moved)}, new[] {At(x - 20, TouchPhase.Ended)});
+            App.Run(1);
+
+            Assert.Equal(1, Alpha("Page2"));
         }
 
         [Fact]

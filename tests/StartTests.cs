@@ -1,6 +1,10 @@
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using BRAROTIA.GameEvent;
+using Config;
+using SamplerScripts.AdditionalContent;
 using SamplerScripts.ApplicationPackage;
 using SamplerScripts.PadScene;
 using UnityEngine;
@@ -36,6 +40,38 @@ namespace Tests
             Assert.Contains(PadSceneGraph.GetSampleManager().GetAllSamplePacks(), p => p.Id == "TidePool");
             Assert.True(Directory.Exists(Path.Combine(App.DataPath, "SamplePack", "TidePool")));
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheWeeklyFeaturedTrackArrivesWithEveryField()
+        {
+            App.StartOnline();
+            WeeklyFeaturedTrack track = null;
+
+            ApplicationGraph.GetWeeklyFeaturedTrackManager().RequestWeeklyFeaturedTrack(t => track = t);
+            App.Run(1);
+
+            string fields = JsonUtility.ToJson(track);
+            Assert.Contains("\"display_name\":\"Harbour Lights\"", fields);
+            Assert.Contains("\"preferred_skin\":\"default\"", fields);
+        }
+
+        [Fact]
+        public void ATruncatedPackArchiveIsRejectedAndLeavesNoFolder()
+        {
+            var archive = new MemoryStream();
+            using (var zip = new ZipArchive(archive, ZipArchiveMode.Create, true))
+            using (var entry = new StreamWriter(zip.CreateEntry("kick.opus").Open()))
+            {
+                entry.Write("kick");
+            }
+
+            string folder = Path.Combine(App.DataPath, "SamplePack", "Truncated");
+            object extracted = typeof(ExternalSamplePackDownloaderImpl).GetMethod("ExtractAndSaveSamplePackArchive", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] {archive.ToArray().Take(40).ToArray(), folder});
+
+            Assert.Equal(false, extracted);
+            Assert.False(Directory.Exists(folder));
         }
 
         [Fact]

@@ -79,6 +79,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ABuyBeforeTheStoreIsReadyIsAnsweredOnceItIs()
+        {
+            App.StartOnline();
+            File.WriteAllText(Path.Combine(App.DataPath, "intro-carousel-completed"), string.Empty);
+            while (Engine.ActiveScene != Host.Scenes.PadScene.Name) Engine.Step(0.02f);
+            var results = new List<bool>();
+
+            PadSceneGraph.GetInappManager().Buy(Weekly, result => results.Add(result.IsSuccess));
+            App.Run(1);
+
+            Assert.Equal(new[] {false}, results);
+        }
+
+        [Fact]
         public void PaidPurchasesRefusedByValidationStayLockedAndEachCallbackHearsOnce()
         {
             StartReturningUser(true);

@@ -1,20 +1,17 @@
-using UnityEngine.Serialization;
-
 namespace Config
 {
     /// <summary>
-    /// Field names must match the JSON keys because JsonUtility maps them by name;
-    /// FormerlySerializedAs only affects Unity asset data, not JSON parsing.
+    /// Field names must match the JSON keys because JsonUtility maps them by name.
     /// </summary>
     public class WeeklyFeaturedTrack
     {
         public string id;
         public string key;
-        [FormerlySerializedAs("display_name")] public string displayName;
+        public string display_name;
         public int duration;
         public bool muted;
         public bool preview;
-        [FormerlySerializedAs("preferred_skin")] public string preferredSkin;
+        public string preferred_skin;
 
         /// <summary>
         /// JsonUtility does not call this constructor when it deserialises; it fills the fields
@@ -24,11 +21,11 @@ namespace Config
         {
             this.id = id;
             this.key = key;
-            this.displayName = displayName;
+            this.display_name = displayName;
             this.duration = duration;
             this.muted = muted;
             this.preview = preview;
-            this.preferredSkin = preferredSkin;
+            this.preferred_skin = preferredSkin;
         }
     }
 }

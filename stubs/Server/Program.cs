@@ -224,13 +224,12 @@ namespace SamplerStubs.Server
 
         /// <summary>
         /// The token as AdditionalContentEndPoint.GenerateTokenHolder computes it:
-        /// H(H(H(salt) + H(key) + H(name)) + H(version)), H = base64 of SHA-256 of the UTF-8 text
-        /// (its comment tells of one more level of nesting than its code has; the code is followed).
+        /// H(H(H(H(salt) + H(key)) + H(name)) + H(version)), H = base64 of SHA-256 of the UTF-8 text.
         /// </summary>
         public static string Token(string key, string version, string name, string salt)
         {
             static string H(string text) => Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(text)));
-            return H(H(H(salt) + H(key) + H(name)) + H(version));
+            return H(H(H(H(salt) + H(key)) + H(name)) + H(version));
         }
 
         /// <summary>A zip of the folder's files, paths relative to it with '/' separators, in name order.</summary>

@@ -27,9 +27,6 @@ namespace BRAROTIA.GameEvent
                 is_tuto = false,
                 demoValue = string.Empty
             };
-            // This runs after the initializer, so a freshly reset demo report always has is_tuto
-            // set to true.
-            _gameReport.is_tuto = true;
         }
     }
 }

@@ -8,14 +8,16 @@ namespace BRAROTIA.GameEvent
 {
     public class Query
     {
-        /// <summary>
-        /// The custom headers callback is accepted here but this method never calls it.
-        /// </summary>
         public static IEnumerator GET(string uri, Action<Result> callback, Action<UnityWebRequest> customHeadersCallback = null)
         {
             using (var request = UnityWebRequest.Get(uri))
             {
                 AddCustomHeaders(request);
+                // Runs after the default headers, so it can override any of them.
+                if (customHeadersCallback != null)
+                {
+                    customHeadersCallback(request);
+                }
                 yield return request.SendWebRequest();
                 
                 // Error and success both reach the callback, which therefore must not be null for

@@ -82,8 +82,8 @@ namespace SamplerScripts.AdditionalContent
             SHA256Managed final = new SHA256Managed();
             String salt = saltGenerator.GenerateSalt();
             String stage1KeyHash = B64EncodedSha256Hash(
-                B64EncodedSha256Hash((B64EncodedSha256Hash(salt, final, ue)
-                            + B64EncodedSha256Hash(key, final, ue))
+                B64EncodedSha256Hash(B64EncodedSha256Hash(B64EncodedSha256Hash(salt, final, ue)
+                            + B64EncodedSha256Hash(key, final, ue), final, ue)
                     + B64EncodedSha256Hash(contentName, final, ue), final, ue)
                 + B64EncodedSha256Hash(contentVersion, final, ue), final, ue);
             return new TokenHolder(stage1KeyHash, salt);

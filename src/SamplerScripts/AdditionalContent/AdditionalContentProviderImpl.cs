@@ -88,7 +88,7 @@ namespace SamplerScripts.AdditionalContent
 
         /// <summary>
         /// Covers are appended and never cleared, so calling this twice keeps the covers from both
-        /// calls, while the pack list is replaced when the download answers.
+        /// calls, while the pack and lesson lists are replaced when the download answers.
         /// </summary>
         public void SetAdditionalPatchData(PatchDataList patchDataList, Action<bool> callback)
         {
@@ -111,6 +111,7 @@ namespace SamplerScripts.AdditionalContent
             {
                 _samplePackList.Clear();
                 _samplePackList.AddRange(list);
+                _lessonsList.Clear();
 
                 foreach (var externalSamplePack in list)
                 {

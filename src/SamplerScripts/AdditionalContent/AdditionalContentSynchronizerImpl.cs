@@ -163,10 +163,12 @@ namespace SamplerScripts.AdditionalContent
             if (rawConfigWebRequest.isNetworkError || rawConfigWebRequest.isHttpError)
             {
                 LogError("Config file downloading has failed: " + rawConfigWebRequest.error);
+                rawConfigWebRequest.Dispose();
                 return null;
             }
 
             var patchDataConfigJsonString = rawConfigWebRequest.downloadHandler.text;
+            rawConfigWebRequest.Dispose();
             RawConfig rawConfig = RawConfig.MapDataToRawConfig(patchDataConfigJsonString);
             return rawConfig;
         }

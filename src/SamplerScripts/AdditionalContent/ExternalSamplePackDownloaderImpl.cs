@@ -125,8 +125,6 @@ namespace SamplerScripts.AdditionalContent
                     waitRequestTime += 0.25f;
                 }
 
-                // The timed-out request is disposed here; the error path below continues without
-                // disposing it.
                 if (!request.isDone)
                 {
                     LogError("Request timedout while downloading sample pack " + samplePack.Id);
@@ -140,11 +138,13 @@ namespace SamplerScripts.AdditionalContent
                 {
                     LogError("Error while downloading sample pack " + samplePack.Id + " error: " + request.error);
                     downloadSucceed = false;
+                    request.Dispose();
                     continue;
                 }
 
                 var samplePackPath = _samplePackDirectoryPath + samplePack.Id;
                 var extractionSucceed = ExtractAndSaveSamplePackArchive(request.downloadHandler.data, samplePackPath);
+                request.Dispose();
                 if (extractionSucceed)
                 {
                     samplePackAlreadyOnDisk.Add(GenerateExternalSamplePack(samplePackPath, samplePack));
@@ -201,19 +201,20 @@ namespace SamplerScripts.AdditionalContent
             var memoryStream = new MemoryStream(samplePackData);
             var zipInputStream = new ZipInputStream(memoryStream);
             ZipEntry content;
-            while ((content = zipInputStream.GetNextEntry()) != null)
+            try
             {
-                // Directory entries are skipped; files are written straight to
-                // directoryPath/FileName, so nested paths inside the archive need their folders to
-                // exist already or File.Create throws and the pack is rejected.
-                if (content.IsDirectory)
+                // A corrupt or truncated archive throws from GetNextEntry as well as from Read.
+                while ((content = zipInputStream.GetNextEntry()) != null)
                 {
-                    continue;
-                }
+                    // Directory entries are skipped; files are written straight to
+                    // directoryPath/FileName, so nested paths inside the archive need their folders
+                    // to exist already or File.Create throws and the pack is rejected.
+                    if (content.IsDirectory)
+                    {
+                        continue;
+                    }
 
-                var fullFilePath = directoryPath + "/" + content.FileName;
-                try
-                {
+                    var fullFilePath = directoryPath + "/" + content.FileName;
                     // Entry names containing ".." or absolute paths could resolve outside the pack
                     // folder; such an archive is rejected as a whole.
                     if (!IsInsideDirectory(directoryPath, fullFilePath))
@@ -232,11 +233,11 @@ namespace SamplerScripts.AdditionalContent
                         }
                     }
                 }
-                catch (Exception)
-                {
-                    Directory.Delete(directoryPath, true);
-                    return false;
-                }
+            }
+            catch (Exception)
+            {
+                Directory.Delete(directoryPath, true);
+                return false;
             }
 
             return true;

@@ -311,11 +311,11 @@ namespace SamplerScripts.Catalogue
 
         /// <summary>
         /// Only clears the indicator, because the new state is never turned back on from this
-        /// event.
+        /// event. A view enabled before its first SetModel has no model and ignores it.
         /// </summary>
         private void OnNewSamplePackStateChanged(string samplePackId)
         {
-            if (_model.Id.Equals(samplePackId))
+            if (_model != null && _model.Id.Equals(samplePackId))
             {
                 _view.SetNewIndicatorVisibility(false);
             }

@@ -104,17 +104,14 @@ namespace SamplerScripts.IntroCarousel
                         case TouchPhase.Moved:
                             if (touch.fingerId == _currentTouchId)
                             {
-                                // The threshold applies to the movement since the last sample, not
-                                // since touch-down. With 18, one 20 px step fires, but two 10 px
-                                // steps do not.
+                                // The threshold applies to the travel since touch-down: with 18,
+                                // one 20 px step fires, and so do two 10 px steps.
                                 if (Math.Abs(_currentX - _previousX) >= kMoveTreshold)
                                 {
                                     // The argument is true when x decreased, meaning the finger
                                     // moved left.
                                     OnSwipeDetected(_currentX < _previousX);
                                 }
-
-                                _previousX = _currentX;
                             }
 
                             break;

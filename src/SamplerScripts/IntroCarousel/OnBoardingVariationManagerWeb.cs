@@ -113,21 +113,30 @@ namespace SamplerScripts.IntroCarousel
                 else
                 {
                     string result = request.downloadHandler.text;
+                    string key;
+                    VariationsValue variationValue;
+                    bool isLocal = false;
 
-                    // The body must be a JSON object with a string "key". A parse error or a
-                    // missing key throws out of the coroutine, so nothing is saved and the
-                    // callback is not called.
-                    string key = JObject.Parse(result)["key"].ToObject<string>();
-                    // The key is converted before saving, so a string this platform rejects is
-                    // never stored.
-                    VariationsValue variationValue = VariationUtils.GetVariationValueForString(key);
+                    // The body must be a JSON object with a string "key" that this platform
+                    // knows. Otherwise the failure value is saved and called back, as above.
+                    try
+                    {
+                        key = JObject.Parse(result)["key"].ToObject<string>();
+                        variationValue = VariationUtils.GetVariationValueForString(key);
+                    }
+                    catch (Exception)
+                    {
+                        variationValue = _onFailureVariationValue;
+                        key = VariationUtils.GetStringForVariationValue(variationValue);
+                        isLocal = true;
+                    }
 
                     // The raw server string is stored. IsLocal false marks it as coming from the
-                    // service, unlike the fallback above.
+                    // service, unlike a failure value.
                     VariationStorageContainer container = new VariationStorageContainer(
                         VariationConstants.AbTestKey,
                         key,
-                        false
+                        isLocal
                     );
 
                     _variationStorage.SaveVariation(container);

@@ -159,6 +159,7 @@ namespace SamplerScripts.Lesson
             }
 
             _samplesCurrentStepPlaying.Clear();
+            _currentSamplesRemainingToPlay.Clear();
             // SetStep must run after the lists are cleared because it appends the first step's
             // samples to the remaining list.
             _sampleManager.DisableUnusedPads(_currentLesson.GetActiveSample());

@@ -43,14 +43,11 @@ namespace SamplerScripts.Pad
             _sampleManager.CurrentSamplePackIdChangedEvent += SampleManagerOnCurrentSamplePackIdChangedEvent;
         }
 
-        /// <summary>
-        /// The sample pack event subscription from Start is not removed here, unlike the two deck
-        /// manager events.
-        /// </summary>
         private void OnDestroy()
         {
             _deckManager.DeckChanged -= DeckManagerOnDeckChanged;
             _deckManager.StatusChanged -= DeckManagerOnStatusChanged;
+            _sampleManager.CurrentSamplePackIdChangedEvent -= SampleManagerOnCurrentSamplePackIdChangedEvent;
         }
         #endregion
 

@@ -47,6 +47,11 @@ namespace SamplerScripts.Pad
             var currentSamplePackId = _sampleManager.GetCurrentSamplePackId();
             UpdateLessonButtonState(currentSamplePackId);
         }
+
+        private void OnDestroy()
+        {
+            _sampleManager.CurrentSamplePackIdChangedEvent -= OnCurrentSamplePackIdChanged;
+        }
         #endregion
 
         #region UI events

@@ -48,10 +48,10 @@ namespace SamplerScripts.Pad
             // next pad is due.
             var realEndTime = _lessonHint.EndTime - 0.1f;
             var progress = (currentTime - _lessonHint.StartTime)/(realEndTime - _lessonHint.StartTime);
-            // Scale is capped at 1, while alpha is bounded by Lerp clamping; before StartTime
-            // progress is negative, so scale goes negative while alpha stays at the starting
-            // value.
-            var scale = Mathf.Min(1f, progress);
+            // Scale is kept between 0 and 1, while alpha is bounded by Lerp clamping; before
+            // StartTime progress is negative, so the hint has no size and alpha stays at the
+            // starting value.
+            var scale = Mathf.Max(0f, Mathf.Min(1f, progress));
             _hintImage.rectTransform.localScale = new Vector3(scale, scale, scale);
 
             var alpha = Mathf.Lerp(StartingAlpha, 1f, progress);

@@ -102,7 +102,6 @@ namespace SamplerScripts.Pad
             InternalLessonListScreen.PremiumButtonClickedEvent += LessonListScreenOnPremiumButtonClickedEvent;
             InternalLessonListScreen.CatalogueButtonClickedEvent += LessonListScreenOnCatalogueButtonClickedEvent;
             InternalLessonListScreen.LessonButtonClickedEvent += LessonListScreenOnLessonButtonClickedEvent;
-            // OnDestroy does not remove this StateChanged subscription or the catalogue one below.
             InternalLessonListScreen.StateChanged += InternalLessonListScreenOnStateChanged;
 
             InternalCatalogueScreen.BackButtonClickedEvent += CatalogueScreenOnBackButtonClickedEvent;
@@ -154,12 +153,14 @@ namespace SamplerScripts.Pad
             InternalLessonListScreen.PremiumButtonClickedEvent -= LessonListScreenOnPremiumButtonClickedEvent;
             InternalLessonListScreen.CatalogueButtonClickedEvent -= LessonListScreenOnCatalogueButtonClickedEvent;
             InternalLessonListScreen.LessonButtonClickedEvent -= LessonListScreenOnLessonButtonClickedEvent;
+            InternalLessonListScreen.StateChanged -= InternalLessonListScreenOnStateChanged;
 
             InternalCatalogueScreen.BackButtonClickedEvent -= CatalogueScreenOnBackButtonClickedEvent;
             InternalCatalogueScreen.VipButtonClickedEvent -=CatalogueScreenOnVipButtonClickedEvent;
             InternalCatalogueScreen.LessonButtonClickedEvent -= CatalogueScreenOnLessonButtonClickedEvent;
             InternalCatalogueScreen.GetPremiumButtonClickedEvent -= CatalogueScreenOnGetPremiumButtonClickedEvent;
             InternalCatalogueScreen.PlayButtonClickedEvent -= CatalogueScreenOnPlayButtonClickedEvent;
+            InternalCatalogueScreen.StateChanged -= InternalCatalogueScreenOnStateChanged;
             
             _inappManager.OnInAppsUnlockedDelegate -= InAppManagerOnSubscriptionUnlocked;
             _inappManager.OnInAppsLockedDelegate -= InAppManagerOnSubscriptionLocked;

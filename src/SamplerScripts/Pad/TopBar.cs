@@ -47,9 +47,7 @@ namespace SamplerScripts.Pad
 			_sampleManager.CurrentSamplePackIdChangedEvent += CurrentSamplePackIdChanged;
 			
 			CurrentSamplePackIdChanged(_sampleManager.GetCurrentSamplePackId());
-			// Starts in freestyle even when a lesson is already current; lesson mode appears only
-			// after the next lesson change event.
-			DisplayFreestyleMode();
+			CurrentLessonChanged(_lessonManager.GetCurrentLesson());
 		}
 
 		private void OnDestroy()

@@ -197,12 +197,13 @@ namespace SamplerScripts.PadScene
 
 		/// <summary>
 		/// The quit dialog and audio manager are torn down before the instance is cleared. This
-		/// runs even for a duplicate that was destroyed in Awake, whose managers are still null.
+		/// runs even for a duplicate that was destroyed in Awake, whose managers are still null
+		/// and are skipped.
 		/// </summary>
 		private void OnDestroy()
 		{
-			_quitDialogManager.Destroy();
-			_audioManager.Destroy();
+			_quitDialogManager?.Destroy();
+			_audioManager?.Destroy();
 
 			if (_instance == this)
 			{

@@ -183,6 +183,14 @@ namespace SamplerScripts.Store
 			{
 				OnInAppInitializedDelegate();
 			}
+
+			// A buy made before initialisation goes on now.
+			if (_pendingInitialisationPayment != null)
+			{
+				var payment = _pendingInitialisationPayment;
+				_pendingInitialisationPayment = null;
+				Buy(payment);
+			}
 		}
 
 		public void OnInitializeFailed(InitializationFailureReason error)

@@ -57,9 +57,9 @@ namespace SamplerScripts.Store
         }
 
         /// <summary>
-        /// A null InAppData means no purchase was started: the inner manager has either already
-        /// answered, or kept the payment without ever answering it. Either way the loader goes
-        /// down when Buy returns.
+        /// A null InAppData means no purchase was started yet: the inner manager has either
+        /// already answered, or kept the payment until the store is ready. Either way the loader
+        /// goes down when Buy returns.
         /// </summary>
         public InAppData Buy(string productId, Action<Payment.Result> callback = null)
         {

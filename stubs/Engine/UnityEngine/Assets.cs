@@ -15,7 +15,6 @@ using System.Text;
 using Ionic.Zip;
 using Newtonsoft.Json.Linq;
 using UnityEngine.Networking;
-using UnityEngine.Serialization;
 using UnityEngine.Video;
 
 namespace UnityEngine
@@ -114,8 +113,7 @@ namespace UnityEngine
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!Cloner.IsSerialized(field)) continue;
-                    JToken token = json[field.Name] ?? field.GetCustomAttributes<FormerlySerializedAsAttribute>()
-                        .Select(a => json[a.oldName]).FirstOrDefault(t => t != null);
+                    JToken token = json[field.Name];
                     if (token != null) field.SetValue(target, Convert(token, field.FieldType, folder));
                 }
             }

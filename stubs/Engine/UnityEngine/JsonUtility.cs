@@ -1,13 +1,12 @@
 // Stand-in for UnityEngine.JsonUtility: hands on to Newtonsoft.Json with Unity's rules, public
 // and [SerializeField] fields only (no properties, no [NonSerialized]), names as written, no
-// constructor needed, and [FormerlySerializedAs] names accepted when reading.
+// constructor needed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using UnityEngine.Serialization;
 
 namespace UnityEngine
 {
@@ -41,25 +40,6 @@ namespace UnityEngine
                 }
 
                 return members;
-            }
-
-            protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
-            {
-                IList<JsonProperty> properties = base.CreateProperties(type, memberSerialization);
-                foreach (JsonProperty property in properties.ToList())
-                {
-                    FieldInfo field = property.DeclaringType.GetField(property.UnderlyingName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                    foreach (FormerlySerializedAsAttribute former in field?.GetCustomAttributes<FormerlySerializedAsAttribute>() ?? new FormerlySerializedAsAttribute[0])
-                    {
-                        properties.Add(new JsonProperty
-                        {
-                            PropertyName = former.oldName, UnderlyingName = property.UnderlyingName, PropertyType = property.PropertyType,
-                            DeclaringType = property.DeclaringType, ValueProvider = property.ValueProvider, Readable = false, Writable = true
-                        });
-                    }
-                }
-
-                return properties;
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

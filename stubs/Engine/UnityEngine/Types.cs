@@ -1,6 +1,6 @@
 // Stand-in for Unity's value types, math helpers and script attributes (Vector2, Vector3,
-// Color, Rect, Hash128, Mathf, SerializeField, CreateAssetMenu, RequireComponent,
-// FormerlySerializedAs) with the members the scripts use.
+// Color, Rect, Hash128, Mathf, SerializeField, CreateAssetMenu, RequireComponent) with the
+// members the scripts use.
 using System;
 
 namespace UnityEngine
@@ -205,20 +205,6 @@ namespace UnityEngine
         }
 
         internal Type[] Types { get; }
-    }
-}
-
-namespace UnityEngine.Serialization
-{
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-            this.oldName = oldName;
-        }
-
-        public string oldName { get; }
     }
 }
 
