@@ -37,8 +37,8 @@ namespace BRAROTIA.Ui.SafeArea
             // Screen.safeArea starts at the bottom-left, so the remaining width and height give
             // the right and top insets.
             float right = Screen.width - safeArea.xMax;
-            float top = safeArea.yMin;
-            float bottom = Screen.height - safeArea.yMax;
+            float bottom = safeArea.yMin;
+            float top = Screen.height - safeArea.yMax;
 
             // Converts pixels into reference-resolution units, e.g. a 1080 reference on a 2160
             // pixel screen halves every inset.
@@ -47,16 +47,16 @@ namespace BRAROTIA.Ui.SafeArea
             
             float newLeft = left * screenWidthInverseRatio;
             float newRight = right * screenWidthInverseRatio;
-            float newBottom = bottom * screenHeightInverseRatio;
             float newTop = top * screenHeightInverseRatio;
+            float newBottom = bottom * screenHeightInverseRatio;
             
-            var newOffsetMax = new Vector2(-newRight, -newBottom);
+            var newOffsetMax = new Vector2(-newRight, -newTop);
             // Writes only on change, so the layout is not made dirty for no reason.
             if (rectTransform.offsetMax != newOffsetMax)
             {
                 rectTransform.offsetMax = newOffsetMax;
             }
-            var newOffsetMin = new Vector2(newLeft, newTop);
+            var newOffsetMin = new Vector2(newLeft, newBottom);
             if (rectTransform.offsetMin != newOffsetMin)
             {
                 rectTransform.offsetMin = newOffsetMin;
