@@ -11,7 +11,7 @@ namespace Config
     {
         private static readonly string ConfigStorageDataPath = Application.persistentDataPath + "/config-storage";
 
-        private ConfigStorageContainer _isConfigActivated;
+        private ConfigStorageContainer _config;
 
         public ConfigStoragePersistent()
         {
@@ -19,7 +19,7 @@ namespace Config
             // both flags false.
             if (!File.Exists(ConfigStorageDataPath))
             {
-                _isConfigActivated = new ConfigStorageContainer(false, false);
+                _config = new ConfigStorageContainer(false, false);
                 return;
             }
 
@@ -31,18 +31,18 @@ namespace Config
                 if (bool.TryParse(reader.ReadLine(), out hasWonSubscription) &&
                     bool.TryParse(reader.ReadLine(), out fourthSlideDisabled))
                 {
-                    _isConfigActivated = new ConfigStorageContainer(hasWonSubscription, fourthSlideDisabled);
+                    _config = new ConfigStorageContainer(hasWonSubscription, fourthSlideDisabled);
                 }
                 else
                 {
-                    _isConfigActivated = new ConfigStorageContainer(false, false);
+                    _config = new ConfigStorageContainer(false, false);
                 }
             }
         }
 
         public void SaveConfig(ConfigStorageContainer config)
         {
-            _isConfigActivated = config;
+            _config = config;
 
             // File.Create truncates the file first, so saving null leaves an empty file, which the
             // next load reads back as defaults.
@@ -59,7 +59,7 @@ namespace Config
 
         public ConfigStorageContainer GetConfig()
         {
-            return _isConfigActivated;
+            return _config;
         }
     }
 }
