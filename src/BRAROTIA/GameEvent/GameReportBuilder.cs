@@ -38,8 +38,7 @@ namespace BRAROTIA.GameEvent
 
         protected virtual string BuildReportValues()
         {
-            string toStringResult = JsonUtility.ToJson(_gameReport);
-            return toStringResult;
+            return JsonUtility.ToJson(_gameReport);
         }
 
         /// <summary>
