@@ -21,7 +21,7 @@ namespace Rating
         /// The common checks run first. Only after they pass is the free or paid rule chosen, from
         /// the HasWonSubscriptionValue config flag.
         /// </summary>
-        public static bool ShouldDisplayRatingRequest(global::Rating.Statistics statistics, ConfigStorageContainer.ConfigStorage configStorage, bool isSubscribed)
+        public static bool ShouldDisplayRatingRequest(Statistics statistics, ConfigStorageContainer.ConfigStorage configStorage, bool isSubscribed)
         {
             if (!CommonStrategy(statistics))
             {
@@ -38,7 +38,7 @@ namespace Rating
         /// Applies to every variant: one prompt per session, none after an acceptance in this
         /// version, and a cap on displays per version.
         /// </summary>
-        private static bool CommonStrategy(global::Rating.Statistics statistics)
+        private static bool CommonStrategy(Statistics statistics)
         {
             if (statistics.GetDidDisplayRatingRequestThisSession())
             {
@@ -63,7 +63,7 @@ namespace Rating
         /// A subscriber qualifies after 1 game or 15 loaded packs, and a non-subscriber after 10
         /// games or 15 packs. Either one also needs at least 2 app launches.
         /// </summary>
-        private static bool NotFreeStrategy(global::Rating.Statistics statistics, bool isSubscribed)
+        private static bool NotFreeStrategy(Statistics statistics, bool isSubscribed)
         {
             return ((isSubscribed
                 && (statistics.GetTotalNumberOfGames() >= MinNbGameForSubscribed
@@ -78,7 +78,7 @@ namespace Rating
         /// Either at least 1 game or at least 4 loaded packs is enough, and launch count is not
         /// considered here.
         /// </summary>
-        private static bool FreeStrategy(global::Rating.Statistics statistics)
+        private static bool FreeStrategy(Statistics statistics)
         {
             return statistics.GetTotalNumberOfGames() >= MinNbGameForFreeVersion || !(statistics.GetNbSamplePackLoaded() < MinNbSamplePackLoadedForFreeVersion);
         }
