@@ -1,6 +1,4 @@
 using UnityEngine;
-#if !UNITY_EDITOR && (UNITY_IOS || UNITY_ANDROID)
-#endif
 
 namespace AudienceNetwork
 {
