@@ -79,20 +79,19 @@ namespace SamplerScripts.AdditionalContent
 
             // One SHA256 instance is reused for every hash here, so it is created per call and not
             // shared between threads.
-            SHA256Managed final = new SHA256Managed();
+            SHA256Managed sha256 = new SHA256Managed();
             String salt = saltGenerator.GenerateSalt();
-            String stage1KeyHash = B64EncodedSha256Hash(
-                B64EncodedSha256Hash(B64EncodedSha256Hash(B64EncodedSha256Hash(salt, final, ue)
-                            + B64EncodedSha256Hash(key, final, ue), final, ue)
-                    + B64EncodedSha256Hash(contentName, final, ue), final, ue)
-                + B64EncodedSha256Hash(contentVersion, final, ue), final, ue);
-            return new TokenHolder(stage1KeyHash, salt);
+            String token = B64EncodedSha256Hash(
+                B64EncodedSha256Hash(B64EncodedSha256Hash(B64EncodedSha256Hash(salt, sha256, ue)
+                            + B64EncodedSha256Hash(key, sha256, ue), sha256, ue)
+                    + B64EncodedSha256Hash(contentName, sha256, ue), sha256, ue)
+                + B64EncodedSha256Hash(contentVersion, sha256, ue), sha256, ue);
+            return new TokenHolder(token, salt);
         }
 
         private static String B64EncodedSha256Hash(String message, SHA256 sha256, UTF8Encoding ue)
         {
-            byte[] hashValue1 = sha256.ComputeHash(ue.GetBytes(message));
-            return Convert.ToBase64String(hashValue1);
+            return Convert.ToBase64String(sha256.ComputeHash(ue.GetBytes(message)));
         }
 
         /// <summary>

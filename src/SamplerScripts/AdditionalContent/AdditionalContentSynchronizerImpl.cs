@@ -146,8 +146,7 @@ namespace SamplerScripts.AdditionalContent
             var url = AdditionalContentEndPoint.GenerateUrl(
                 AdditionalContentEndPoint.ContentGroup.Config, appVersion, PatchDataConfigContentName);
 
-            var unityWebRequest = UnityWebRequest.Get(url);
-            return unityWebRequest;
+            return UnityWebRequest.Get(url);
         }
 
         [CanBeNull]
@@ -169,8 +168,7 @@ namespace SamplerScripts.AdditionalContent
 
             var patchDataConfigJsonString = rawConfigWebRequest.downloadHandler.text;
             rawConfigWebRequest.Dispose();
-            RawConfig rawConfig = RawConfig.MapDataToRawConfig(patchDataConfigJsonString);
-            return rawConfig;
+            return RawConfig.MapDataToRawConfig(patchDataConfigJsonString);
         }
 
         /// <summary>
@@ -188,15 +186,14 @@ namespace SamplerScripts.AdditionalContent
             UTF8Encoding ue = new UTF8Encoding();
             SHA256Managed sha256 = new SHA256Managed();
 
-            String m = Convert.ToBase64String(sha256.ComputeHash(ue.GetBytes(configVersion)));
-            Hash128 assetVersion = Hash128.Parse(m);
+            String configVersionHash = Convert.ToBase64String(sha256.ComputeHash(ue.GetBytes(configVersion)));
+            Hash128 assetVersion = Hash128.Parse(configVersionHash);
 
             //Create cache
             var cache = new CachedAssetBundle("additional-asset-bundle", assetVersion);
 
             //Get file to download asset bundle
-            var www = WWW.LoadFromCacheOrDownload(url, cache, 0);
-            return www;
+            return WWW.LoadFromCacheOrDownload(url, cache, 0);
         }
 
         [CanBeNull]
@@ -222,8 +219,7 @@ namespace SamplerScripts.AdditionalContent
 
             // The bundle must contain an asset named "patch-data-list" of type PatchDataList, or
             // this returns null.
-            var patchDataList = additionalAssetBundleWww.assetBundle.LoadAsset<PatchDataList>("patch-data-list");
-            return patchDataList;
+            return additionalAssetBundleWww.assetBundle.LoadAsset<PatchDataList>("patch-data-list");
         }
 
         private static string GetAssetBundleContentName()

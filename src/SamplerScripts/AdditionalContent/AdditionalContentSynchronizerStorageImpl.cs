@@ -67,8 +67,7 @@ namespace SamplerScripts.AdditionalContent
                     return baseDateTime;
                 }
 
-                var read = DateTime.FromBinary(binaryTime);
-                return read;
+                return DateTime.FromBinary(binaryTime);
             }
         }
 
@@ -95,8 +94,7 @@ namespace SamplerScripts.AdditionalContent
             using (var fileStream = File.OpenRead(LastSucessfulSyncAppVersionDataPath))
             using (var reader = new StreamReader(fileStream))
             {
-                var read = reader.ReadToEnd();
-                return read;
+                return reader.ReadToEnd();
             }
         }
 
@@ -113,8 +111,7 @@ namespace SamplerScripts.AdditionalContent
             using (var fileStream = File.OpenRead(CurrentconfigVersionDataPath))
             using (var reader = new StreamReader(fileStream))
             {
-                var read = reader.ReadToEnd();
-                return read;
+                return reader.ReadToEnd();
             }
         }
 
