@@ -12,9 +12,9 @@ namespace SamplerScripts.PatchLoadingScene
     public class PatchLoadingSceneGraph : MonoBehaviour
     {
         /// <summary>
-        /// Passed to the web variation manager as its retry delay.
+        /// Passed to the web variation manager as its request timeout, in seconds.
         /// </summary>
-        private const int SpentRetryDelay = 3;
+        private const int VariationRequestTimeout = 3;
         private static PatchLoadingSceneGraph _instance;
 
         [SerializeField]
@@ -88,7 +88,7 @@ namespace SamplerScripts.PatchLoadingScene
             // the requests stop when this scene unloads.
             _onBoardingVariationManager = new OnBoardingVariationManagerWeb(requestParametersGenerator, VariationUtils.GetDefaultVariationValue(), this,
                 onBoardingVariationStorage,
-                SpentRetryDelay);
+                VariationRequestTimeout);
         }
     }
 }
