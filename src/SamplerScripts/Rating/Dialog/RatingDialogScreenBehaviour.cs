@@ -57,7 +57,7 @@ namespace SamplerScripts.Rating.Dialog
 
             InitForLanguage();
 
-            _presenter = new RatingDialogPresenter(StatisticsImpl.Instance, this, CreateRatingExtension(), GameEventSender.Instance());
+            _presenter = new RatingDialogPresenter(StatisticsImpl.Instance, this, CreateRatingRequest(), GameEventSender.Instance());
         }
 
         public new void Show(TransitionOrientation orientation = TransitionOrientation.Bottom)
@@ -123,7 +123,7 @@ namespace SamplerScripts.Rating.Dialog
             _dismissButton.text = dismissButtonDictionary[systemLanguage];
         }
 
-        private RatingRequest CreateRatingExtension()
+        private RatingRequest CreateRatingRequest()
         {
 #if UNITY_IOS
             return new RatingRequestiOs();
