@@ -34,8 +34,8 @@ namespace SamplerScripts.Devices
         /// </summary>
         private static string GetLocaleCode()
         {
-            AndroidJavaClass detailClass = new AndroidJavaClass("java.util.Locale");
-            AndroidJavaObject localeObject = detailClass.CallStatic<AndroidJavaObject>("getDefault");
+            AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale");
+            AndroidJavaObject localeObject = localeClass.CallStatic<AndroidJavaObject>("getDefault");
 
             // Uppercases the ISO country code; a locale with no country gives an empty string.
             return localeObject == null ? String.Empty : localeObject.Call<string>("getCountry").ToUpper();
