@@ -120,9 +120,9 @@ namespace SamplerScripts.Store
             return new List<string>(File.ReadAllLines(HandledTransactionIdsFilePath));
         }
 
-        private static void WriteHandledTransactionIds(List<string> samplePacksId)
+        private static void WriteHandledTransactionIds(List<string> transactionIds)
         {
-            File.WriteAllLines(HandledTransactionIdsFilePath, samplePacksId.ToArray());
+            File.WriteAllLines(HandledTransactionIdsFilePath, transactionIds.ToArray());
         }
     }
 }

@@ -56,9 +56,9 @@ namespace SamplerScripts.Store
 
 			var allTransactionParam = JsonUtility.FromJson<AllTransactionParam>(message);
 
-			foreach (var sKPaymentTransactionParam in allTransactionParam.allTransactionParam)
+			foreach (var transactionParam in allTransactionParam.allTransactionParam)
 			{
-				eventManager.SendInappTransaction(sKPaymentTransactionParam.ToJSONString());
+				eventManager.SendInappTransaction(transactionParam.ToJSONString());
 			}
 		}
 
