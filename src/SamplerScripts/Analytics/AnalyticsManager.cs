@@ -16,7 +16,7 @@ namespace SamplerScripts.Analytics
         /// </summary>
         void Awake()
         {
-            if (Facebook.Unity.FB.IsInitialized)
+            if (FB.IsInitialized)
             {
                 // Already initialized, signal an app activation App Event
                 FB.ActivateApp();
@@ -47,8 +47,8 @@ namespace SamplerScripts.Analytics
             {
                 var parameters = new Dictionary<string, object>()
                 {
-                    {Facebook.Unity.AppEventParameterName.ContentID, lesson.GetId()},
-                    {Facebook.Unity.AppEventParameterName.ContentType, "lesson"},
+                    {AppEventParameterName.ContentID, lesson.GetId()},
+                    {AppEventParameterName.ContentType, "lesson"},
                 };
 
                 FB.LogAppEvent(AppEventName.ViewedContent, null, parameters);

@@ -132,7 +132,7 @@ namespace SamplerScripts.ApplicationPackage
             GameEventSender gameEventSender = GameEventSender.Instance();
             gameEventSender.SetVariationStorage(_onBoardingVariationStorage);
             gameEventSender.SetConfigStorage(_configStorage);
-            ApplicationGraph.EventSender eventSender = new ApplicationGraph.EventSender(gameEventSender);
+            EventSender eventSender = new EventSender(gameEventSender);
             _eventManager = new EventManagerImpl(eventSender, _onBoardingVariationStorage);
 
             // The executor is a serialized scene reference; it is activated here because the

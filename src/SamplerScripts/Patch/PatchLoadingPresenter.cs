@@ -18,7 +18,7 @@ namespace SamplerScripts.Patch
         private readonly OnBoardingVariationManager _onboardingVariationManager;
         private readonly OnBoardingVariationStorage _onboardingStorage;
         private readonly Config.WeeklyFeaturedTrackManager _weeklyFeaturedTrack;
-        private readonly AdditionalContent.ExternalSamplePackDownloader _externalSamplePackDownloader;
+        private readonly ExternalSamplePackDownloader _externalSamplePackDownloader;
 
         public PatchLoadingPresenter(PatchLoadingScreen screen, OnBoardingVariationManager onboardingVariationManager, OnBoardingVariationStorage onboardingStorage, Config.WeeklyFeaturedTrackManager weeklyFeaturedTrack, ExternalSamplePackDownloader externalSamplePackDownloader)
         {
