@@ -68,7 +68,7 @@ namespace SamplerScripts.InHouseAds {
         }
 
         public void OnStartFreeTrialButtonClicked() {
-            const string sku = "googleplay.com.brarotia.sampler.weeklypremiumsub";
+            const string sku = InAppConst.WeeklyPremiumPassId;
 
             // Failure leaves the screen open so the user can retry or close it.
             InAppData data = _inAppManager.Buy(sku, (result) => {
