@@ -66,14 +66,14 @@ namespace SamplerScripts.Lesson.ResultScreen
         {
             // Subscribed in Start rather than Awake so the lesson manager from the scene graph is
             // used only after every Awake has run.
-            _lessonManager.LessonFinishedEvent += SampleManagerOnLessonFinished;
+            _lessonManager.LessonFinishedEvent += LessonManagerOnLessonFinished;
         }
 
         private void OnDestroy()
         {
             StopStarsAnimation();
 
-            _lessonManager.LessonFinishedEvent -= SampleManagerOnLessonFinished;
+            _lessonManager.LessonFinishedEvent -= LessonManagerOnLessonFinished;
         }
 
         [UsedImplicitly]
@@ -94,7 +94,7 @@ namespace SamplerScripts.Lesson.ResultScreen
             _presenter.OnNextClicked();
         }
 
-        private void SampleManagerOnLessonFinished(LessonScoreResult lessonScoreResult, LessonMode lessonMode)
+        private void LessonManagerOnLessonFinished(LessonScoreResult lessonScoreResult, LessonMode lessonMode)
         {
             // Auto-mode lessons finish without a result screen; only manually played lessons hand
             // their score to the presenter.
