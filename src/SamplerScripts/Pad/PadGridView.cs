@@ -73,15 +73,15 @@ namespace SamplerScripts.Pad
         
         public void OnPadClicked(PadView padView)
         {
-            var select = padView.GetModel();
-            if (select == null)
+            var sample = padView.GetModel();
+            if (sample == null)
             {
                 return;
             }
             
             if (PadPressed != null)
             {
-                PadPressed(select);
+                PadPressed(sample);
             }
         }
 
@@ -101,13 +101,13 @@ namespace SamplerScripts.Pad
                 return;
             }
             
-            var padding = _gridLayoutGroup.spacing;
+            var spacing = _gridLayoutGroup.spacing;
             var rect = _rectTransform.rect;
             
             // Cells are square, sized by the tighter dimension; for example a 600 by 1000 rect
             // with spacing 10 gives min(180, 230), so 180 by 180.
-            var resizedWidthCell = rect.width / NbCols - 2 * padding.x;
-            var resizedHeightCell = rect.height / NbRows - 2 * padding.y;
+            var resizedWidthCell = rect.width / NbCols - 2 * spacing.x;
+            var resizedHeightCell = rect.height / NbRows - 2 * spacing.y;
             var minSize = Mathf.Min(resizedHeightCell, resizedWidthCell);
             
             _gridLayoutGroup.cellSize = new Vector2(minSize, minSize);
