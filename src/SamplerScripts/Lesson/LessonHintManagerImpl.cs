@@ -35,7 +35,7 @@ namespace SamplerScripts.Lesson {
         }
 
         /// <summary>
-        /// Hints are rebuilt from scratch on each start; only play mode produces any, other modes
+        /// Hints are rebuilt from scratch on each start; only manual mode produces any, other modes
         /// leave the hints empty.
         /// </summary>
         private void LessonManagerOnLessonStartedEvent(Lesson lesson,

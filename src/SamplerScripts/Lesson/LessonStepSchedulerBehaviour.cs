@@ -65,7 +65,7 @@ namespace SamplerScripts.Lesson
                     var deckStep = (LessonStepDeck) lessonStep;
                     _deckManager.SetDeck(deckStep.GetDeck());
                     // set back deck to idle. This is important so that the next lesson step with highlighted deck
-                    // can retrigger the highlighted event even for step [0] and [2] of the lesson4-1) is the same.
+                    // can retrigger the highlighted event even if the step index is the same (for instance for step [0] and [2] of the lesson4-1)
                     _deckManager.SetStatus(Status.Idle);
                 }
                 else

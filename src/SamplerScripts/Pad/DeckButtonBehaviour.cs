@@ -91,7 +91,7 @@ namespace SamplerScripts.Pad
 
         private void SyncUiForDeckStatus(Deck.Status currentStatus)
         {
-            // Any status other than None counts as highlighted.
+            // Any status other than Idle counts as highlighted.
             if (currentStatus == Deck.Status.Idle)
             {
                 _highlightedImage.enabled = false;
