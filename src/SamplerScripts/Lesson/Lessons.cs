@@ -21,7 +21,7 @@ namespace SamplerScripts.Lesson
         /// </summary>
         public static int ConvertToNumberOfStars(float score)
         {
-            if (score < 0.0f || score > 1.0f)
+            if (score < MinScorePossible || score > MaxScorePossible)
             {
                 throw new ArgumentException("Score must be in range [0,1]. Found: " + score);
             }
@@ -46,13 +46,13 @@ namespace SamplerScripts.Lesson
 
         public static float ConvertToNumberOfStarsFloat(float score)
         {
-            if (score < 0.0f || score > 1.0f)
+            if (score < MinScorePossible || score > MaxScorePossible)
             {
                 throw new ArgumentException("Score must be in range [0,1]. Found: " + score);
             }
 
             // 1.0f corresponds to 3 stars, that's why there is a multiplication.
-            return score * 3;
+            return score * NumberOfMaxStarsPerLesson;
         }
 
         [CanBeNull]

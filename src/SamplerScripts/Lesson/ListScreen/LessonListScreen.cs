@@ -107,7 +107,7 @@ namespace SamplerScripts.Lesson.ListScreen
             var numberOfLessons = currentLessons.Count;
             var numberOfUnlockedLesson = 0;
             // Each lesson is worth at most 3 stars, so 5 lessons give a total of 15.
-            var totalPossibleNumberOfStars = numberOfLessons * 3;
+            var totalPossibleNumberOfStars = numberOfLessons * Lessons.NumberOfMaxStarsPerLesson;
 
             var totalNumberOfStars = 0;
             foreach (var lesson in currentLessons)
