@@ -453,8 +453,7 @@ namespace SamplerScripts.Lesson
                 // user interval is wall time since the last completed step.
                 var previousStepTargetInterval = previousStepTargetTime - previousStepStartTime;
 
-                var lastTime = _lastStepCompletedTime;
-                var previousStepUserInterval = stepCompletedTime - lastTime;
+                var previousStepUserInterval = stepCompletedTime - _lastStepCompletedTime;
 
                 var score = Lessons.ComputeScoreStep(previousStepTargetInterval, previousStepUserInterval,
                     _maxScoreForOneStep);
@@ -696,8 +695,7 @@ namespace SamplerScripts.Lesson
 
         private float ComputeMaxScoreForOneStep(Lesson currentLesson)
         {
-            List<LessonStep> all = currentLesson.GetLessonSteps();
-            List<LessonStep> filtered = all.FindAll(step => step.GetType() != typeof(LessonStepDeck));
+            List<LessonStep> filtered = currentLesson.GetLessonSteps().FindAll(step => step.GetType() != typeof(LessonStepDeck));
             // Counts non-deck steps. A lesson with exactly one such step divides by zero and gives
             // infinity.
             return 1f / (filtered.Count - 1);

@@ -196,11 +196,10 @@ namespace SamplerScripts.Pad
 
 			var deck = _deckManager.GetDeck();
 			// DeckA uses the default sprite, every other deck the alternative one.
-			var defaultSprite = deck == Deck.Deck.DeckA
+			_defaultSprite = deck == Deck.Deck.DeckA
 				? _sampleManager.GetDefaultSprite(sample)
 				: _sampleManager.GetAlternativeDefaultSprite(sample);
 
-			_defaultSprite = defaultSprite;
 			_activeSprite = _sampleManager.GetActiveSprite(sample);
 
 			_activateImage.sprite = _activeSprite;
