@@ -81,7 +81,7 @@ namespace SamplerScripts.Pad
 
             // A second deck exists only when the pack has more than the twelve samples one grid
             // can show.
-            _deckButton.interactable = samplePack.Samples.Count > 12;
+            _deckButton.interactable = samplePack.Samples.Count > DeckManagerImpl.NumberSamplesPerDeck;
         }
 
         private void DeckManagerOnStatusChanged(Deck.Status newStatus)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
+using SamplerScripts.Deck;
 using SamplerScripts.Pad;
 using UnityEngine;
 using UnityEngine.UI;
@@ -139,14 +140,14 @@ namespace SamplerScripts.Lesson.ListScreen
         public void SetPadPreview(List<PadPreviewState> padStates, bool isLessonUnlocked)
         {
             // Deck A always takes the first 12 states, so fewer than 12 makes GetRange throw.
-            var deckAPadState = padStates.GetRange(0, 12);
+            var deckAPadState = padStates.GetRange(0, DeckManagerImpl.NumberSamplesPerDeck);
             var deckBPadState = new List<PadPreviewState>();
             // A second deck is read only when there are more than 12 states; it then needs at
             // least 24, and otherwise deck B is shown all disabled.
-            if (padStates.Count > 12)
-                deckBPadState.AddRange(padStates.GetRange(12, 12));
+            if (padStates.Count > DeckManagerImpl.NumberSamplesPerDeck)
+                deckBPadState.AddRange(padStates.GetRange(DeckManagerImpl.NumberSamplesPerDeck, DeckManagerImpl.NumberSamplesPerDeck));
             else
-                deckBPadState.AddRange(Enumerable.Repeat(PadPreviewState.Disable, 12));
+                deckBPadState.AddRange(Enumerable.Repeat(PadPreviewState.Disable, DeckManagerImpl.NumberSamplesPerDeck));
             _padsPreviewDeckA.SetPadPreview(deckAPadState, isLessonUnlocked);
             _padsPreviewDeckB.SetPadPreview(deckBPadState, isLessonUnlocked);
         }

@@ -128,7 +128,7 @@ namespace SamplerScripts.Lesson.Parser
 
             var firstNote = notes[0];
             var sample = SamplePack.ExtractSampleForFilePath(samplePack, firstNote);
-            if (sample.Position < 12)
+            if (sample.Position < DeckManagerImpl.NumberSamplesPerDeck)
             {
                 return Deck.Deck.DeckA;
             }
