@@ -81,7 +81,7 @@ namespace SamplerScripts.Pad
 
             // A second deck exists only when the pack has more than the twelve samples one grid
             // can show.
-            _deckButton.interactable = samplePack.Samples.Count > 12;
+            _deckButton.interactable = samplePack.Samples.Count > DeckManagerImpl.NumberSamplesPerDeck;
         }
 
         private void DeckManagerOnStatusChanged(Deck.Status newStatus)
@@ -91,7 +91,7 @@ namespace SamplerScripts.Pad
 
         private void SyncUiForDeckStatus(Deck.Status currentStatus)
         {
-            // Any status other than None counts as highlighted.
+            // Any status other than Idle counts as highlighted.
             if (currentStatus == Deck.Status.Idle)
             {
                 _highlightedImage.enabled = false;

@@ -195,12 +195,11 @@ namespace SamplerScripts.Pad
 			_sample = sample;
 
 			var deck = _deckManager.GetDeck();
-			// Deck One uses the default sprite, every other deck the alternative one.
-			var defaultSprite = deck == Deck.Deck.DeckA
+			// DeckA uses the default sprite, every other deck the alternative one.
+			_defaultSprite = deck == Deck.Deck.DeckA
 				? _sampleManager.GetDefaultSprite(sample)
 				: _sampleManager.GetAlternativeDefaultSprite(sample);
 
-			_defaultSprite = defaultSprite;
 			_activeSprite = _sampleManager.GetActiveSprite(sample);
 
 			_activateImage.sprite = _activeSprite;
