@@ -51,8 +51,8 @@ namespace SamplerScripts.Deck
 
         public static Deck GetSampleDeck(Sample.Sample sample)
         {
-            // Positions 0–11 belong to deck One and 12 or higher to deck Two, so position 12 is in
-            // deck Two.
+            // Positions 0–11 belong to DeckA and 12 or higher to DeckB, so position 12 is in
+            // DeckB.
             return sample.Position >= NumberSamplesPerDeck ? Deck.DeckB : Deck.DeckA;
         }
     }

@@ -195,7 +195,7 @@ namespace SamplerScripts.Pad
 			_sample = sample;
 
 			var deck = _deckManager.GetDeck();
-			// Deck One uses the default sprite, every other deck the alternative one.
+			// DeckA uses the default sprite, every other deck the alternative one.
 			var defaultSprite = deck == Deck.Deck.DeckA
 				? _sampleManager.GetDefaultSprite(sample)
 				: _sampleManager.GetAlternativeDefaultSprite(sample);
