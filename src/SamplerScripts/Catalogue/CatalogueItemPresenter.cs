@@ -298,7 +298,7 @@ namespace SamplerScripts.Catalogue
                 return false;
             }
 
-            if (_model.Id != "Dafting")
+            if (_model.Id != SamplePack.FirstSamplePackId)
             {
                 return false;
             }
