@@ -304,9 +304,7 @@ namespace SamplerScripts.Catalogue
             }
 
             DiscoveryState state = _featureDiscoveryManager.GetDiscoveryState(Feature.LoadSamplePack);
-            bool elligible = state == DiscoveryState.ToDiscover;
-
-            return elligible;
+            return state == DiscoveryState.ToDiscover;
         }
 
         /// <summary>

@@ -51,10 +51,8 @@ namespace SamplerScripts.IntroCarousel
             if (DeviceUtils.IsIpad())
             {
                 var carouselRect = ScrollSnap.gameObject.GetComponent<RectTransform>();
-                var anchorMin = carouselRect.anchorMin;
-                carouselRect.anchorMin = new Vector2(0.12f, anchorMin.y);
-                var anchorMax = carouselRect.anchorMax;
-                carouselRect.anchorMax = new Vector2(0.88f, anchorMax.y);
+                carouselRect.anchorMin = new Vector2(0.12f, carouselRect.anchorMin.y);
+                carouselRect.anchorMax = new Vector2(0.88f, carouselRect.anchorMax.y);
             }
             
             SwipeRecognizer.StartInputCoroutine();

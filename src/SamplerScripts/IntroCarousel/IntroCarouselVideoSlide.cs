@@ -36,8 +36,7 @@ namespace SamplerScripts.IntroCarousel
             {
                 case VariationsValue.VariationVideoIos:
                     _videoPlayer.loopPointReached += VideoPlayerDidReachEnd;
-                    VideoClip clip = Resources.Load<VideoClip>(_clipResourceName);
-                    _videoPlayer.clip = clip;
+                    _videoPlayer.clip = Resources.Load<VideoClip>(_clipResourceName);
 
                     // Preparing early lets the Play in OnSlideWillAppear start without waiting for
                     // the clip to load.

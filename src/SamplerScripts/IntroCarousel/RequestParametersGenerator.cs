@@ -19,14 +19,13 @@ namespace SamplerScripts.IntroCarousel
 
         public OnBoardingVariationManagerWeb.RequestParameters GenerateParameters()
         {
-            var parameters = new OnBoardingVariationManagerWeb.RequestParameters(
+            return new OnBoardingVariationManagerWeb.RequestParameters(
                 GameEventSender.Instance().InstallationId,
                 Application.identifier,
                 Application.version,
                 GetDeviceType(),
                 _abTestKey
             );
-            return parameters;
         }
 
         private static string GetDeviceType()

@@ -316,8 +316,7 @@ namespace SamplerScripts.Sample
       // remove them from the playing list.
       if (sample.ShouldStopOtherSampleWithinSameGroup)
       {
-        var group = sample.Group;
-        StopSamplesFromSameGroup(group, sample);
+        StopSamplesFromSameGroup(sample.Group, sample);
       }
     }
 

@@ -43,8 +43,7 @@ namespace SamplerScripts.SampleRepository.Mapping
       var sampleRawDatas = samplePackRawData.samples;
       for (int i = 0; i < sampleRawDatas.Count; i++)
       {
-        var sample = ParseSampleFromRawData(sampleRawDatas[i]);
-        samples.Add(sample);
+        samples.Add(ParseSampleFromRawData(sampleRawDatas[i]));
       }
 
       // Samples are ordered by Position so pad order follows the data, not the file order.
