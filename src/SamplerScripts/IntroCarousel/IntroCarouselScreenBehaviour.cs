@@ -59,7 +59,7 @@ namespace SamplerScripts.IntroCarousel
             SwipeRecognizer.SwipeDetected += OnSwipeDetected;
 
             _privacyPoliciesContainer = PrivacyPoliciesContainerAndroid;
-            _configStorage = ApplicationPackage.ApplicationGraph.GetConfigStorage();
+            _configStorage = ApplicationGraph.GetConfigStorage();
         }
 
         private void OnDestroy()
@@ -99,7 +99,7 @@ namespace SamplerScripts.IntroCarousel
         public void ShowFreeTrialPopUp()
         {
             SwipeRecognizer.StopInputCoroutine();
-            FreeTrialPopUp.gameObject.SetActive(true);
+            FreeTrialPopUp.SetActive(true);
         }
 
         #region Animation control  methods
@@ -391,11 +391,11 @@ namespace SamplerScripts.IntroCarousel
             {
                 if (i == currentPageIndex || i == prevPageIndex || i == nextPageIndex)
                 {
-                    ScrollSnap.GetChildObjectAtIndex(i).gameObject.SetActive(true);
+                    ScrollSnap.GetChildObjectAtIndex(i).SetActive(true);
                 }
                 else
                 {
-                    ScrollSnap.GetChildObjectAtIndex(i).gameObject.SetActive(false);
+                    ScrollSnap.GetChildObjectAtIndex(i).SetActive(false);
                 }
             }
         }

@@ -15,7 +15,7 @@ namespace SamplerScripts.IntroCarousel
         /// </summary>
         private const int kInvalidTouchId = -777;
         private const int kVeryFarTouch = -7777;
-        private UnityEngine.Coroutine _inputCoroutine;
+        private Coroutine _inputCoroutine;
         private float _currentX;
         private float _previousX;
         private Coroutine _detectionDelayCoroutine;

@@ -14,8 +14,7 @@ namespace SamplerScripts.IntroCarousel
         /// </summary>
         public static VariationsValue GetDefaultVariationValue()
         {
-            return VariationsValue
-                .VariationImageAndroid;
+            return VariationsValue.VariationImageAndroid;
         }
 
         public static VariationsValue GetVariationValueForString(string variation)
