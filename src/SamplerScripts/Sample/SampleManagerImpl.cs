@@ -248,7 +248,7 @@ namespace SamplerScripts.Sample
       // when bank is changed, states are refreshed possibly wrong
       SamplePack currentSamplePack = GetSamplePack(_currentSamplePackId);
       // Pads are matched by Id, not by reference, so equal ids from another list still count as
-      // active. Cost is packs times active samples.
+      // active. Cost is pads times active samples.
       foreach (var padSample in currentSamplePack.Samples)
       {
         bool isPadUnused = true;
