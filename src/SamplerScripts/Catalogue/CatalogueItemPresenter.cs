@@ -298,15 +298,13 @@ namespace SamplerScripts.Catalogue
                 return false;
             }
 
-            if (_model.Id != "Dafting")
+            if (_model.Id != SamplePack.FirstSamplePackId)
             {
                 return false;
             }
 
             DiscoveryState state = _featureDiscoveryManager.GetDiscoveryState(Feature.LoadSamplePack);
-            bool elligible = state == DiscoveryState.ToDiscover;
-
-            return elligible;
+            return state == DiscoveryState.ToDiscover;
         }
 
         /// <summary>

@@ -51,17 +51,15 @@ namespace SamplerScripts.IntroCarousel
             if (DeviceUtils.IsIpad())
             {
                 var carouselRect = ScrollSnap.gameObject.GetComponent<RectTransform>();
-                var anchorMin = carouselRect.anchorMin;
-                carouselRect.anchorMin = new Vector2(0.12f, anchorMin.y);
-                var anchorMax = carouselRect.anchorMax;
-                carouselRect.anchorMax = new Vector2(0.88f, anchorMax.y);
+                carouselRect.anchorMin = new Vector2(0.12f, carouselRect.anchorMin.y);
+                carouselRect.anchorMax = new Vector2(0.88f, carouselRect.anchorMax.y);
             }
             
             SwipeRecognizer.StartInputCoroutine();
             SwipeRecognizer.SwipeDetected += OnSwipeDetected;
 
             _privacyPoliciesContainer = PrivacyPoliciesContainerAndroid;
-            _configStorage = ApplicationPackage.ApplicationGraph.GetConfigStorage();
+            _configStorage = ApplicationGraph.GetConfigStorage();
         }
 
         private void OnDestroy()
@@ -101,7 +99,7 @@ namespace SamplerScripts.IntroCarousel
         public void ShowFreeTrialPopUp()
         {
             SwipeRecognizer.StopInputCoroutine();
-            FreeTrialPopUp.gameObject.SetActive(true);
+            FreeTrialPopUp.SetActive(true);
         }
 
         #region Animation control  methods
@@ -393,11 +391,11 @@ namespace SamplerScripts.IntroCarousel
             {
                 if (i == currentPageIndex || i == prevPageIndex || i == nextPageIndex)
                 {
-                    ScrollSnap.GetChildObjectAtIndex(i).gameObject.SetActive(true);
+                    ScrollSnap.GetChildObjectAtIndex(i).SetActive(true);
                 }
                 else
                 {
-                    ScrollSnap.GetChildObjectAtIndex(i).gameObject.SetActive(false);
+                    ScrollSnap.GetChildObjectAtIndex(i).SetActive(false);
                 }
             }
         }
