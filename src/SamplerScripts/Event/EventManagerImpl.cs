@@ -174,7 +174,7 @@ namespace SamplerScripts.Event
         public void SendLessonScoreResult(LessonScoreResult lessonScoreResult)
         {
             Lesson.Lesson lesson = lessonScoreResult.GetLesson();
-            // The pack id is stringified because LessonReport keeps every id as a string.
+            // The pack id is already a string; ToString() throws on a lesson without one.
             LessonReport lessonReport = new LessonReport(
                 lessonScoreResult.GetNavigationOrigin(),
                 lesson.GetSamplePackId().ToString(),

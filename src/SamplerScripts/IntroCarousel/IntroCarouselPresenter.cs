@@ -59,10 +59,10 @@ namespace SamplerScripts.IntroCarousel {
         }
         
         public void OnButtonBuyClicked() {
-            const string productId = "googleplay.com.brarotia.sampler.weeklypremiumsub";
+            const string productId = InAppConst.WeeklyPremiumPassId;
             // Failure keeps the carousel open and shows an error so the user can try again.
-            var data = _inAppManager.Buy(productId, (success) => {
-                if (success.IsSuccess) {
+            var data = _inAppManager.Buy(productId, (result) => {
+                if (result.IsSuccess) {
                     HideScreen(IntroCarouselExitMode.SubscriptionSucceeded);
                 }
                 else {
@@ -95,9 +95,9 @@ namespace SamplerScripts.IntroCarousel {
         public void OnFreeTrialPopupPositiveButtonClicked() {
             _eventManager.SendOnBoardingFreeTrialPopupPositive();
 
-            const string productId = "googleplay.com.brarotia.sampler.weeklypremiumsub";
-            var data = _inAppManager.Buy(productId, (success) => {
-                if (success.IsSuccess) {
+            const string productId = InAppConst.WeeklyPremiumPassId;
+            var data = _inAppManager.Buy(productId, (result) => {
+                if (result.IsSuccess) {
                     HideScreen(IntroCarouselExitMode.FreeTrialPopupPositive);
                 } else {
                     _screen.ShowErrorMessage("Error", "Could not complete transaction.");

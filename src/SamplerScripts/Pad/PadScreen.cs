@@ -307,7 +307,7 @@ namespace SamplerScripts.Pad
 
             string samplePackId = currentLesson.GetSamplePackId();
             SamplePack samplePack = _sampleManager.GetSamplePack(samplePackId);
-            if (samplePack.Id != "Dafting")
+            if (samplePack.Id != SamplePack.FirstSamplePackId)
             {
                 return false;
             }

@@ -384,7 +384,7 @@ namespace SamplerScripts.PadScene
 				}, () => Time.realtimeSinceStartup, _inappManager, InternalApplicationStatusHolder);
 			var featureDiscoveryStorage = new FeatureDiscoveryStorageFile();
 			_featureDiscoveryManager = new FeatureDiscoveryManagerPersistent(featureDiscoveryStorage);
-			// 0.75f is passed to the hint manager unchanged.
+			// Each lesson hint starts 0.75 s before its step.
 			_lessonHintManager = new LessonHintManagerImpl(_lessonManager, 0.75f);
 			_quitDialogManager = new QuitDialog.QuitDialogManagerImpl(InternalGlobalInputManager);
 		}
