@@ -68,8 +68,7 @@ namespace Config
                 }
                 else
                 {
-                    var json = request.downloadHandler.text;
-                    var weeklyFeaturedTrack = JsonUtility.FromJson<WeeklyFeaturedTrack>(json);
+                    var weeklyFeaturedTrack = JsonUtility.FromJson<WeeklyFeaturedTrack>(request.downloadHandler.text);
                     // The muted and preview fields from the response become the stored config's
                     // first and second flags.
                     _configStorage.SaveConfig(new ConfigStorageContainer(weeklyFeaturedTrack.muted, weeklyFeaturedTrack.preview));

@@ -71,9 +71,8 @@ namespace GlobalInput {
         }
 
         private bool NotifyListenersByPriority(Priority priority) {
-            List<OnBackPressedListener> backPressedListeners = _onBackPressedListeners[priority];
             // Listeners are asked in insertion order and the first to return true stops the loop.
-            foreach (var listener in backPressedListeners) {
+            foreach (var listener in _onBackPressedListeners[priority]) {
                 if (listener.OnBackPressed()) {
                     return true;
                 }
