@@ -17,21 +17,21 @@ namespace SamplerScripts.Patch
         private readonly PatchLoadingScreen _screen;
         private readonly OnBoardingVariationManager _onboardingVariationManager;
         private readonly OnBoardingVariationStorage _onboardingStorage;
-        private readonly Config.WeeklyFeaturedTrackManager _weeklyFeaturedTrack;
+        private readonly Config.WeeklyFeaturedTrackManager _weeklyFeaturedTrackManager;
         private readonly ExternalSamplePackDownloader _externalSamplePackDownloader;
 
-        public PatchLoadingPresenter(PatchLoadingScreen screen, OnBoardingVariationManager onboardingVariationManager, OnBoardingVariationStorage onboardingStorage, Config.WeeklyFeaturedTrackManager weeklyFeaturedTrack, ExternalSamplePackDownloader externalSamplePackDownloader)
+        public PatchLoadingPresenter(PatchLoadingScreen screen, OnBoardingVariationManager onboardingVariationManager, OnBoardingVariationStorage onboardingStorage, Config.WeeklyFeaturedTrackManager weeklyFeaturedTrackManager, ExternalSamplePackDownloader externalSamplePackDownloader)
         {
             Precondition.CheckNotNull(screen);
             Precondition.CheckNotNull(onboardingVariationManager);
             Precondition.CheckNotNull(onboardingStorage);
-            Precondition.CheckNotNull(weeklyFeaturedTrack);
+            Precondition.CheckNotNull(weeklyFeaturedTrackManager);
             Precondition.CheckNotNull(externalSamplePackDownloader);
 
             _screen = screen;
             _onboardingVariationManager = onboardingVariationManager;
             _onboardingStorage = onboardingStorage;
-            _weeklyFeaturedTrack = weeklyFeaturedTrack;
+            _weeklyFeaturedTrackManager = weeklyFeaturedTrackManager;
             _externalSamplePackDownloader = externalSamplePackDownloader;
 
             // This subscription keeps the presenter reachable from the downloader, so Destroy must
@@ -62,9 +62,9 @@ namespace SamplerScripts.Patch
             _onboardingVariationManager.RequestVariation(callback);
         }
 
-        public void RequestWeeklyFeaturedTrack(System.Action<Config.WeeklyFeaturedTrack> weeklyFeaturedTrack)
+        public void RequestWeeklyFeaturedTrack(System.Action<Config.WeeklyFeaturedTrack> callback)
         {
-            _weeklyFeaturedTrack.RequestWeeklyFeaturedTrack(weeklyFeaturedTrack);
+            _weeklyFeaturedTrackManager.RequestWeeklyFeaturedTrack(callback);
         }
     }
 }
