@@ -118,8 +118,8 @@ namespace SamplerScripts.Event
         /// </summary>
         public void SendInHouseStoreScreenDismiss(SendStoreScreenDismissEnum screenDismissEnum)
         {
-            string buttonSnakeCaseName = ConvertSendStoreScreenDismissEnumToStringValue(screenDismissEnum);
-            _sender.SendEvent(EventType.StoreSplashClose, buttonSnakeCaseName);
+            string dismissValue = ConvertSendStoreScreenDismissEnumToStringValue(screenDismissEnum);
+            _sender.SendEvent(EventType.StoreSplashClose, dismissValue);
         }
         
         public void SendStoreScreenOpen(string origin)
@@ -129,8 +129,8 @@ namespace SamplerScripts.Event
 
         public void SendStoreScreenDismiss(SendStoreScreenDismissEnum screenDismissEnum)
         {
-            string buttonSnakeCaseName = ConvertSendStoreScreenDismissEnumToStringValue(screenDismissEnum);
-            _sender.SendEvent(EventType.StoreClose, buttonSnakeCaseName);
+            string dismissValue = ConvertSendStoreScreenDismissEnumToStringValue(screenDismissEnum);
+            _sender.SendEvent(EventType.StoreClose, dismissValue);
         }
 
         /// <summary>
