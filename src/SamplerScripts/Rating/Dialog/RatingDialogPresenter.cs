@@ -10,7 +10,7 @@ namespace SamplerScripts.Rating.Dialog
     /// </summary>
     public class RatingDialogPresenter
     {
-        private readonly global::Rating.Statistics _statistics;
+        private readonly Statistics _statistics;
         private readonly RatingDialogView _ratingDialogView;
         private RatingRequest _ratingRequest;
         private IGameEventSender _gameEventSender;
@@ -22,7 +22,7 @@ namespace SamplerScripts.Rating.Dialog
         /// All four dependencies are checked for null at construction, so the handlers below never
         /// test them again.
         /// </summary>
-        public RatingDialogPresenter(global::Rating.Statistics statistics, RatingDialogView ratingDialogView, global::Rating.RatingRequest ratingRequest,
+        public RatingDialogPresenter(Statistics statistics, RatingDialogView ratingDialogView, RatingRequest ratingRequest,
             IGameEventSender gameEventSender)
         {
             Precondition.CheckNotNull(statistics);
