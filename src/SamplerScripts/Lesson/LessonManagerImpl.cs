@@ -430,8 +430,8 @@ namespace SamplerScripts.Lesson
                 // Presses spread over more than 0.2 s restart the chord: all of the step's samples
                 // are expected again, counted from this press.
                 _currentSamplesRemainingToPlay.Clear();
-                var lessonStepCopy = _currentLesson.GetLessonSteps()[_currentLessonStepIndex];
-                _currentSamplesRemainingToPlay.AddRange(lessonStepCopy.GetSamples());
+                var currentLessonStep = _currentLesson.GetLessonSteps()[_currentLessonStepIndex];
+                _currentSamplesRemainingToPlay.AddRange(currentLessonStep.GetSamples());
             }
         }
 
@@ -530,8 +530,8 @@ namespace SamplerScripts.Lesson
                 return;
             }
 
-            var samplesToCompleteCurrentStepAreAllReleased = _currentSamplesRemainingToPlay.Count == 0;
-            if (!samplesToCompleteCurrentStepAreAllReleased)
+            var samplesToCompleteCurrentStepAreAllPlayed = _currentSamplesRemainingToPlay.Count == 0;
+            if (!samplesToCompleteCurrentStepAreAllPlayed)
             {
                 return;
             }
