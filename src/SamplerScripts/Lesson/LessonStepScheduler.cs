@@ -7,7 +7,7 @@ namespace SamplerScripts.Lesson
     /// </summary>
     public interface LessonStepScheduler
     {
-        void Schedule(List<LessonStep> lessonStep);
+        void Schedule(List<LessonStep> lessonSteps);
 
         void CancelLastSchedule();
     }

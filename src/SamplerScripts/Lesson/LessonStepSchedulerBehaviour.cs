@@ -22,10 +22,10 @@ namespace SamplerScripts.Lesson
         /// <summary>
         /// Only one schedule runs at a time; starting a new one cancels the previous one.
         /// </summary>
-        public void Schedule(List<LessonStep> lessonStep)
+        public void Schedule(List<LessonStep> lessonSteps)
         {
             CancelLastSchedule();
-            _currentScheduleCoroutine = StartCoroutine(ScheduleJob(lessonStep));
+            _currentScheduleCoroutine = StartCoroutine(ScheduleJob(lessonSteps));
         }
 
         public void CancelLastSchedule()
