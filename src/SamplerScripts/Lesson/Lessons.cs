@@ -36,12 +36,12 @@ namespace SamplerScripts.Lesson
                 return 1;
             }
 
-            if (score < 1.0f)
+            if (score < MaxScorePossible)
             {
                 return 2;
             }
 
-            return 3;
+            return NumberOfMaxStarsPerLesson;
         }
 
         public static float ConvertToNumberOfStarsFloat(float score)
@@ -123,10 +123,8 @@ namespace SamplerScripts.Lesson
                 newLessonsSteps.Add(RemoveDuplicatedSample(lessonStep));
             }
 
-            var newLesson = new Lesson(lesson.GetId(), lesson.GetTitle(), newLessonsSteps, lesson.GetActiveSample(),
+            return new Lesson(lesson.GetId(), lesson.GetTitle(), newLessonsSteps, lesson.GetActiveSample(),
                 lesson.GetSamplePackId());
-
-            return newLesson;
         }
 
         private static LessonStep RemoveDuplicatedSample(LessonStep lessonStep)

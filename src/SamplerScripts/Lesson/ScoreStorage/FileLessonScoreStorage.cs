@@ -100,15 +100,15 @@ namespace SamplerScripts.Lesson.ScoreStorage
             foreach (var entry in scores)
             {
                 var score = scores[entry.Key];
-                if (score < 0)
+                if (score < Lessons.MinScorePossible)
                 {
-                    result[entry.Key] = 0;
+                    result[entry.Key] = Lessons.MinScorePossible;
                     continue;
                 }
 
-                if (score > 1)
+                if (score > Lessons.MaxScorePossible)
                 {
-                    result[entry.Key] = 1;
+                    result[entry.Key] = Lessons.MaxScorePossible;
                     continue;
                 }
             }
