@@ -135,7 +135,7 @@ namespace SamplerScripts.Pad
             SynchronizeWithCurrentSamplePack(_sampleManager.GetCurrentSamplePackId());
 
             InternalPadTutorialScreen.gameObject.SetActive(false);
-            InternalDiscoverManualLesson.gameObject.SetActive(false);
+            InternalDiscoverManualLesson.SetActive(false);
 
             _featureDiscoveryManager.DiscoveryStateChangeEvent += FeatureDiscoveryManagerOnDiscoveryStateChangeEvent;
 
@@ -242,7 +242,7 @@ namespace SamplerScripts.Pad
             }
 
             InternalPadTutorialScreen.gameObject.SetActive(DisplayDiscoverStartAudioLesson());
-            InternalDiscoverManualLesson.gameObject.SetActive(DisplayManualLessonStep());
+            InternalDiscoverManualLesson.SetActive(DisplayManualLessonStep());
         }
 
         /// <summary>
@@ -277,13 +277,13 @@ namespace SamplerScripts.Pad
             }
 
             InternalPadTutorialScreen.gameObject.SetActive(DisplayDiscoverStartAudioLesson());
-            InternalDiscoverManualLesson.gameObject.SetActive(DisplayManualLessonStep());
+            InternalDiscoverManualLesson.SetActive(DisplayManualLessonStep());
         }
 
         private void FeatureDiscoveryManagerOnDiscoveryStateChangeEvent(Feature feature, DiscoveryState state)
         {
             InternalPadTutorialScreen.gameObject.SetActive(DisplayDiscoverStartAudioLesson());
-            InternalDiscoverManualLesson.gameObject.SetActive(DisplayManualLessonStep());
+            InternalDiscoverManualLesson.SetActive(DisplayManualLessonStep());
         }
 
         /// <summary>

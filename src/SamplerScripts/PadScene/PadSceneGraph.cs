@@ -326,7 +326,7 @@ namespace SamplerScripts.PadScene
 
 			InternalLoadingScreen.gameObject.SetActive(true);
 
-			_deckManager = new Deck.DeckManagerImpl();
+			_deckManager = new DeckManagerImpl();
 			_lastUsedSamplePackStorage = new LastUsedSamplePackStorageImpl();
 			var freeTrialLogger = new FreeTrialLogger();
 
@@ -389,9 +389,9 @@ namespace SamplerScripts.PadScene
 			_quitDialogManager = new QuitDialog.QuitDialogManagerImpl(InternalGlobalInputManager);
 		}
 
-		private static Lesson.ScoreStorage.LessonScoreStorage CreateLessonScoreStorage()
+		private static LessonScoreStorage CreateLessonScoreStorage()
 		{
-			return new Lesson.ScoreStorage.FileLessonScoreStorage();
+			return new FileLessonScoreStorage();
 		}
 
 		/// <summary>

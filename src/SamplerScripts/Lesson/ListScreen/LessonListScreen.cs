@@ -35,7 +35,7 @@ namespace SamplerScripts.Lesson.ListScreen
 
         private LessonManager _lessonManager;
         private SampleManager _sampleManager;
-        private Store.InAppManager _inappManager;
+        private InAppManager _inappManager;
 
         public event Action PremiumButtonClickedEvent;
         public event Action CatalogueButtonClickedEvent;
