@@ -137,11 +137,11 @@ namespace SamplerScripts.Pad
             }
         }
 
-        private static void EnsurePadViewControllerCount(List<PadView> padViewController)
+        private static void EnsurePadViewControllerCount(List<PadView> padViewControllers)
         {
-            if (padViewController.Count != NbPad)
+            if (padViewControllers.Count != NbPad)
             {
-                throw new ArgumentException("Expected " + NbPad + " PadViewController. Got: " + padViewController.Count);
+                throw new ArgumentException("Expected " + NbPad + " PadViewController. Got: " + padViewControllers.Count);
             }
         }
     }
