@@ -17,7 +17,7 @@ namespace SamplerScripts.IntroCarousel
         private const int kVeryFarTouch = -7777;
         private Coroutine _inputCoroutine;
         private float _currentX;
-        private float _previousX;
+        private float _touchDownX;
         private Coroutine _detectionDelayCoroutine;
 
         private bool _isInDetectionDelay;
@@ -99,18 +99,18 @@ namespace SamplerScripts.IntroCarousel
                     {
                         case TouchPhase.Began:
                             StartDetectionDelayCoroutine();
-                            _previousX = _currentX;
+                            _touchDownX = _currentX;
                             break;
                         case TouchPhase.Moved:
                             if (touch.fingerId == _currentTouchId)
                             {
                                 // The threshold applies to the travel since touch-down: with 18,
                                 // one 20 px step fires, and so do two 10 px steps.
-                                if (Math.Abs(_currentX - _previousX) >= kMoveTreshold)
+                                if (Math.Abs(_currentX - _touchDownX) >= kMoveTreshold)
                                 {
                                     // The argument is true when x decreased, meaning the finger
                                     // moved left.
-                                    OnSwipeDetected(_currentX < _previousX);
+                                    OnSwipeDetected(_currentX < _touchDownX);
                                 }
                             }
 
@@ -156,7 +156,7 @@ namespace SamplerScripts.IntroCarousel
         {
             _isInDetectionDelay = false;
             _currentX = kVeryFarTouch;
-            _previousX = kVeryFarTouch;
+            _touchDownX = kVeryFarTouch;
             _currentTouchId = kInvalidTouchId;
             // The handle is cleared only here. StartDetectionDelayCoroutine ignores a start while
             // the handle is set, so a new window opens only after a reset.
