@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BRAROTIA.Audio;
 using SamplerScripts.Common;
 using SamplerScripts.Sample;
-using Sampler = BRAROTIA.Audio.SamplerConfiguration;
 
 namespace SamplerScripts.Audio
 {
@@ -37,7 +36,7 @@ namespace SamplerScripts.Audio
         {
             SetAudioRendering(true);
             _loadedSamples.Clear();
-            var sampler = new Sampler();
+            var configuration = new SamplerConfiguration();
             for (int i = 0; i < samples.Count; i++)
             {
                 var sample = samples[i];
@@ -45,20 +44,20 @@ namespace SamplerScripts.Audio
                 // internal resource.
                 if (typeof(ExternalSample) == sample.GetType())
                 {
-                    sampler.AddExternal(sample.Id, sample.FilePath);
+                    configuration.AddExternal(sample.Id, sample.FilePath);
                 }
                 else
                 {
                     // Internal paths are lowercased to match the resource names under
                     // SamplesBRAROTIA/.
-                    sampler.AddInternal(sample.Id, "SamplesBRAROTIA/" + sample.FilePath.ToLowerInvariant());
+                    configuration.AddInternal(sample.Id, "SamplesBRAROTIA/" + sample.FilePath.ToLowerInvariant());
                 }
             }
             
             _loadingScreen.Show(ScreenBehaviour.TransitionOrientation.Top);
 
             _musicGamingAudioEngine.GetSamplerUnit().Load(
-                sampler, 
+                configuration, 
                 result =>
                 {
                     for (int i = 0; i < samples.Count; i++)
