@@ -164,10 +164,8 @@ namespace SamplerScripts.ApplicationPackage
             global::Rating.StatisticsImpl.Instance.IncrementNumAppLaunches();
 
             _deviceManager = new DeviceModule().ProvideDeviceManager();
-            // Passed through to the weekly track manager.
-            int metricSummaryNeededFrequencyInDays = 3;
             _weeklyFeaturedTrackManager =
-                new WeeklyFeaturedTrackManagerWeb(this, _configStorage, _deviceManager, metricSummaryNeededFrequencyInDays);
+                new WeeklyFeaturedTrackManagerWeb(this, _configStorage, _deviceManager, WeeklyFeaturedTrackManagerWeb.DefaultTimeoutDuration);
         }
 
         private static long UnixTimeInSeconds()
